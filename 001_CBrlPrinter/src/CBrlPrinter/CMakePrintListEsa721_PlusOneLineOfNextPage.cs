@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using RalveTor;     
+
+namespace CBrlPrinter
+{
+    public class CMakePrintListEsa721_PlusOneLineOfNextPage : CMakePrintList_Base
+    {
+        public override bool IsMyName(Style_Print stp, CPage cpg)
+        {
+            if (stp != Style_Print.Style_Nomal) return false;
+
+            if (GetTypeOfPrint(cpg).Item1 != Type_Print.PlusOneLineOfNextPage) return false;
+
+            return true;
+        }
+        public override BrlPrinterCode PageCode(CPage cpg)
+        {
+            if (cpg.Cell > 32) return BrlPrinterCode.SingleSided24;
+            return BrlPrinterCode.SingleSided22;
+        }
+        public override List<PrintLine> GetBrlLinesListForPrint(CPage cpg1, CPage cpg2, int cr_step = 21)
+        {
+            if(cpg2 == null) return new CMakePrintListEsa721_NormalWithExtended().GetBrlLinesListForPrint(cpg1, cpg2);      //  次頁がない場合
+
+            List<PrintLine> printLines = GetBrlLinesForEsa721(cpg1, cpg2);
+
+            if (printLines.Count() < 1) return printLines;       //  何もないならそのまま返す
+
+            //  左頁の場合
+            if (cpg1.PageReverse) return Reverse(cpg1, cpg2);
+
+            PrintLine printLine_Stage01 = printLines.Last();
+
+            //  空白の行でなく、用紙第２版２段での掲載ならそのまま返す
+            if (!string.IsNullOrWhiteSpace(printLine_Stage01.Line) && printLine_Stage01.Width == 12) return printLines;
+
+            printLines.RemoveAt(printLines.Count() - 1);
+
+            printLine_Stage01.Width = 30;                       //  <--- 用紙第１版英数専用に書き換えて
+            printLines.Add(printLine_Stage01);                  //  <--- 引き続き書き込めるようにしておく
+
+            printLines.Add(new PrintLine { Line = GetBrlLineFromPage(cpg2, 1), Width = 3 });
+            return printLines;
+        }
+        private List<PrintLine> Reverse(CPage cpg1, CPage cpg2)
+        {
+            // 編集点のある行をすべて取得（転倒のアルファベットは確保したまま）
+            List<PrintLine> orig = GetDotsLines_ExistExtendedDots(cpg1, cpg2);
+
+            List<PrintLine> rOriginal = new List<PrintLine>();
+            rOriginal.AddRange(orig.Select(l => new PrintLine { Line = new string(l.Line.Reverse().Select(d => (d == 'A') ? '@' : (d == '@') ? 'A' : d).ToArray()) }).Reverse());
+
+            string space = new string(' ', rOriginal.FirstOrDefault().Line.Length);
+            List<PrintLine> lines = new List<PrintLine>();
+            if (!string.IsNullOrWhiteSpace(rOriginal.First().Line))
+            {
+                string original = rOriginal.FirstOrDefault()?.Line;
+                string nextSpace = rOriginal.Skip(1).FirstOrDefault()?.Line;
+
+                if (string.IsNullOrEmpty(original)) original = space;
+                if (string.IsNullOrEmpty(nextSpace)) nextSpace = space;
+
+                lines.Add(new PrintLine() { Line = new string(original.ToList().GetFrom14_14_14(nextSpace.ToList(), space.ToList()).ToArray()), Width = 12 });
+            }
+            else
+            {
+                //  次頁の行を引き取って逆転して流しておく
+                lines.Add(new PrintLine { Line = new string(GetBrlLineFromPage(cpg2, 1).ToList().RotatePie().ToArray().Reverse().ToArray()), Width = 30 });
+            }
+
+            rOriginal.RemoveRange(0, 2);
+            for (int i = 0; i < rOriginal.Count(); i += 5)
+            {
+                string n0 = rOriginal.Skip(i + 0).FirstOrDefault()?.Line;
+                string n1 = rOriginal.Skip(i + 1).FirstOrDefault()?.Line;
+                string n2 = rOriginal.Skip(i + 2).FirstOrDefault()?.Line;
+                string sJ3 = rOriginal.Skip(i + 3).FirstOrDefault()?.Line;
+                string sJ4 = rOriginal.Skip(i + 4).FirstOrDefault()?.Line;
+
+                if (string.IsNullOrEmpty(n0)) n0 = space;
+                if (string.IsNullOrEmpty(n1)) n1 = space;
+                if (string.IsNullOrEmpty(n2)) n2 = space;
+                if (string.IsNullOrEmpty(sJ3)) sJ3 = space;
+                if (string.IsNullOrEmpty(sJ4)) sJ4 = space;
+
+                lines.Add(new PrintLine { Line = new string(n0.ToList().GetFrom14_14_14(n1.ToList(), n2.ToList()).ToArray()), Width = string.IsNullOrWhiteSpace(sJ3) ? 33 : 21 });
+                if (!string.IsNullOrWhiteSpace(sJ3)) lines.Add(new PrintLine { Line = new string(sJ3.ToList().GetFrom14_14_14(sJ4.ToList(), space.ToList()).ToArray()), Width = 12 });
+            }
+
+            return lines;
+        }
+
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace CBrlPrinter
+{
+    public class CEsaPaper_Esa2000l : CEsaPaper_Base
+    {
+        public override brlprinter Device { get { return brlprinter.esa2000l; } }
+        public override bool IsMyPrinter(brlprinter brlp)
+        {
+            if (this.Device != brlp) return false;
+            return true;
+        }
+        public override string BrlPrinterName { get { return Device.ToString(); } }
+
+        #region <========= Printable Object  ========>
+        private readonly CMakePrintList_Base[] Factory = {
+            new CMakePrintListEsa919_SingleSided(),  // 片面
+            new CMakePrintListEsa919_DoubleSided(),  // 両面
+        };
+        #endregion
+        // 印刷手続き GetPrintLines
+        public override List<PrintLine> GetPrintLines()
+        {
+            var printer = (Factory.FirstOrDefault(d => d.IsMyName(PrintStyle, cpg1)) ?? Factory.First());
+            return printer.GetBrlLinesListForPrint(cpg1, cpg2, 21);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace CBrlPrinter
+{
+    public class CEsaPaper_Esa300x2 : CEsaPaper_Base
+    {
+        public override brlprinter Device { get { return brlprinter.esa300x2; } }
+        public override bool IsMyPrinter(brlprinter brlp)
+        {
+            if (this.Device != brlp) return false;
+            return true;
+        }
+        public override string BrlPrinterName { get { return Device.ToString(); } }
+        public override BrlPrinterCode PageCode()
+        {
+            var printer = (PrintFactory.FirstOrDefault(c => c.IsMyName(PrintStyle, cpg1)) ?? PrintFactory.First());
+            return printer.PageCode(cpg1);
+        }
+
+        #region <========= Printable Object  ========>
+        private readonly CMakePrintList_Base[] PrintFactory = {
+            new CMakePrintListEsa300x2_Normal(),
+            new CMakePrintListEsa300x2_DoubleSided(),
+        };
+        #endregion
+        public override List<PrintLine> GetPrintLines()
+        {
+            var printer = (PrintFactory.FirstOrDefault(c => c.IsMyName(PrintStyle, cpg1)) ?? PrintFactory.First());
+            return printer.GetBrlLinesListForPrint(cpg1, cpg2, 21);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using RalveTor;
+
+namespace RalveTor {
+	class Program {
+		static void Main(string[] args) {
+		}
+	}
+}

@@ -1,0 +1,91 @@
+namespace CWinktnEditdll
+{
+	using RalveTor;
+	using System.Linq;
+	using System.Text.RegularExpressions;
+	using UTable;
+	using UWinCourse;
+
+	/// <summary>
+	/// 臨床検査技師　選択肢のスペース　(A選択肢からスペースを削除する）
+	/// </summary>
+	/// <seealso cref="CWinktnEditdll.ArrangeEiken_Base" />
+	internal class ArrangeRinshou_ArrangeChoices : ArrangeEiken_Base
+	{
+		private Regex RgxChoices = new Regex(@"^\s\s;,?[A-E]4?\s\s");
+
+		internal override bool IsMyName(CCalvifenEditAction act)
+		{
+			return act == CCalvifenEditAction.RinshouReformat_Choices;
+		}
+
+		/// <summary>
+		/// 実行
+		/// </summary>
+		/// <param name="cbk">The CBK.</param>
+
+		/// <param name="cpr">The CPR.</param>
+		internal override bool MyAction(CBook cbk, CCalvifenPram cpr)
+		{
+			cpr.IResult = 0;
+			if (cbk.MaxPage() < 1)
+			{
+				return false;
+			}
+			CCalvifenPram ckp = cpr.Clone();
+			ckp.EditMode = EditMode.Normal;
+			ckp.KindOfEditBook = CKindOfEditBook.Eiken;
+			ckp.ClearNextLinePosition(0);
+			ckp.CurCl = 0;
+			ckp.LM = 0;
+			ckp.RM = ckp.Cell;
+			int norm = 0;
+			int yousu = 2;
+			ckp.CurPg = 0;
+			while (++ckp.CurPg <= cbk.MaxPage())
+			{
+				CPage cpg = cbk.ClonePage(ckp.CurPg);
+				string tmp = string.Empty;
+				ckp.CurLn = ckp.AutoPage - 1;
+				while (!string.IsNullOrEmpty(tmp = cpg.GetLineString(++ckp.CurLn)))
+				{
+					if (string.IsNullOrWhiteSpace(tmp))
+					{
+						norm = 0;
+						continue;
+					}
+					else if (tmp.IndexOf(Line1) == 0)
+					{
+						norm = 0;
+						continue;
+					}
+					else if (tmp.IndexOf(Line3) == 0)
+					{
+						norm = 0;
+						continue;
+					}
+					else if (RgxChoices.Match(tmp).Success)
+					{
+						norm = 1;
+						continue;
+					}
+					var spc = tmp.TakeWhile(d => d == ' ').Count();
+					if (norm == 1)
+					{
+						if (spc == 0)
+						{
+							InsertSpacesOnTop(cbk, ckp, yousu + 3, 0);
+							cpg = cbk.ClonePage(ckp.CurPg);
+							continue;
+						}
+						if (spc != yousu)
+						{
+							norm = 0;
+						}
+					}
+				}
+			}
+			return true;
+		}
+	}
+}

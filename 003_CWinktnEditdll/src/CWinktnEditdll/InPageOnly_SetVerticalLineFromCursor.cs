@@ -1,0 +1,74 @@
+using RalveTor;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace CWinktnEditdll
+{
+    internal class CEditInPageOnly_SetVerticalLineFromCursor : CEditInPageOnly_Base
+    {
+        private int VPos;
+        internal override bool IsMyName(CCalvifenEditAction act)
+        {
+            bool rt = false;
+            switch (act)
+            {
+                case CCalvifenEditAction.SetVerticalLineRight:
+                    VPos = 1;
+                    rt = true;
+                    break;
+                case CCalvifenEditAction.SetVerticalLineLeft:
+                    VPos = 2;
+                    rt = true;
+                    break;
+                case CCalvifenEditAction.SetVerticalLineDouble:
+                    VPos = 3;
+                    rt = true;
+                    break;
+                default:
+                    VPos = 0;
+                    break;
+            }
+            return rt;
+        }
+        internal override CPage ActionInPage(CPage cpg, CCalvifenPram cpr, int cxn = 0)
+        {
+            if (cpr.CurCl < cpr.LM || cpr.CurCl >= cpr.RM) { return cpg; }
+            var ccpr = cpr.Clone(); ccpr.CurLn--;
+            bool auto = true;
+            List<char> cl = null;
+            if (cxn <= 0) { cxn = VPos; }
+            while ((cl = cpg.GetLineList(++ccpr.CurLn, 0, ccpr.CurCl + 1)) != null)
+            {
+                if (cl.Last() != ' ')
+                {
+                    auto = false; break;
+                }
+            }
+            if (!auto) { return cpg; }
+            cpr.IResult = (cpr.CurPg * 100 + cpr.CurLn);
+            ccpr.CurLn = (cpr.CurLn - 1);
+            while ((cl = cpg.GetLineList(++ccpr.CurLn, 0, ccpr.CurCl + 1)) != null)
+            {
+                char c = ' ';
+                switch (cxn)
+                {
+                    case 1: c = 'L'; break;
+                    case 2: c = '_'; break;
+                    case 3: c = '='; break;
+                }
+                cl[ccpr.CurCl] = c;
+                cpg.SetLineList(ccpr.CurLn, cl, 0, ccpr.CurCl + 1);
+                if (ccpr.CurLn < (cpg.MaxLine() - 1))
+                {
+                    cpg = new CEditInPageOnly_SetExtendedDot().ActionInPage(cpg, ccpr, cxn);
+                }
+                ccpr.IResult = ccpr.CurPg * 100 + ccpr.CurLn;
+                if (cpr.IResult < ccpr.IResult)
+                {
+                    cpr.IResult = ccpr.IResult;
+                }
+            }
+            return cpg;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Windows;
+using RalveTor;
+
+
+namespace CWinktnEditdll
+{
+    // Edel
+    class CEditInPageOnly_EdelMoveRight : CEditInPageOnly_Base
+    {
+        /// <summary>
+        /// 仕様通りの名前が対象となる
+        /// </summary>
+        /// <param name="act"></param>
+        /// <returns></returns>
+        internal override bool IsMyName(CCalvifenEditAction act)
+        {
+            return act == CCalvifenEditAction.EdelMoveRight;
+        }
+        internal override CPage ActionInPage(CPage cpg, CCalvifenPram cpr, int cxn = 0)
+        {
+            if (!cpg.Edel())
+            {
+                return cpg;
+            }
+            cpg.EdelRight(10);
+
+            return cpg;
+        }
+    }
+}

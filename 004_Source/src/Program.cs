@@ -1,0 +1,9 @@
+namespace KootaKun8
+{
+	class Program
+	{
+		static void Main(string[] args)
+		{
+		}
+	}
+}

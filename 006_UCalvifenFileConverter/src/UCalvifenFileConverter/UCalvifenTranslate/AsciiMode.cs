@@ -1,0 +1,9 @@
+namespace UCalvifenTranslate
+{
+    public enum AsciiMode
+    {
+        Lower,
+        Upper,
+        Number,
+    }
+}

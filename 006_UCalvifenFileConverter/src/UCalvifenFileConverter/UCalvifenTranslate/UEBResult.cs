@@ -1,0 +1,9 @@
+namespace UCalvifenTranslate
+{
+    internal enum UEBResult
+    {
+        Failure,
+        Success,
+        Perfect, // 完全English2
+    };
+}
