@@ -8,7 +8,7 @@ namespace RalveTor {
         string line;
         public bool Cr = false, Lf = false;
         public int Step = 33;
-        public CLineMode LineMode = CLineMode.LiteraryBraille;
+        public CLineMode LineMode = CLineMode.LimeNormalLine;
         List<char> lline = new List<char>();
 
         public CExtendedLine() {}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace RalveTor {
-    public enum CLineMode { LiteraryBraille, TenPrintMode, FortyEightPrintMode, MathBraille }
 
     public class CLine {
         public bool ScreenFlag { get; private set; }
@@ -16,7 +15,7 @@ namespace RalveTor {
         private object _linemode = new object();
 
         private List<char> line = new List<char>();
-        private CLineMode line_mode = CLineMode.LiteraryBraille;
+        private CLineMode line_mode = CLineMode.LimeNormalLine;
         private int cell = 80;
         private int step = 33;
         private bool[] carriagereturn = new bool[2];

@@ -10,6 +10,11 @@ namespace KootaKun8
 {
     public class CShelf
     {
+        static CShelf()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public CShelf()
         {
         }
@@ -81,7 +86,7 @@ namespace KootaKun8
             }
             else if (s.EndsWith(".bes") || s.EndsWith(".bet"))
             {
-                CWinBes_Base bes = (new RalveTor.CWinBes(fname)).WinBes;
+                CWinBes_Base bes = (new CWinBes(fname)).WinBes;
                 if (bes == null) return (-1);
                 Int32 cells = bes.Cell();
                 if (cells > 0) return cells;
@@ -327,7 +332,7 @@ namespace KootaKun8
         public CBook LoadBesFile(string fname)
         {
             CBook cbknew = null;
-            var bes = (new RalveTor.CWinBes(fname)).WinBes;
+            var bes = (new CWinBes(fname)).WinBes;
             if (bes == null) return cbknew;
             int cells = bes.Cell();
             int lines = bes.Line();
@@ -363,7 +368,7 @@ namespace KootaKun8
         public bool LoadPlusBesFile(CBook cbk, string fname)
         {
             if (fname.ToLower().EndsWith(".bes") || fname.ToLower().EndsWith(".bet")) return false; ;
-            var bes = (new RalveTor.CWinBes(fname)).WinBes;
+            var bes = (new CWinBes(fname)).WinBes;
             if (bes == null) return false;
             int cells = bes.Cell();
             int lines = bes.Line();

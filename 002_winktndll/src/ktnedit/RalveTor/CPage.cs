@@ -814,7 +814,7 @@ namespace RalveTor {
 			return true;
 		}
 
-		public bool ClearExtendedDotsInPage(int ln)
+		public bool ClearExtendedDotsInPage(int ln = 0)
 		{
 			if (ExistExtendedDots(ln))
 			{
@@ -1737,7 +1737,7 @@ namespace RalveTor {
         return true;
     }
 
-    public bool ClearPage(int ln)
+    public bool ClearPage(int ln = 0)
     {
         return Clear_Page(ln, (MaxLine() - ln), 0, cell);
     }
