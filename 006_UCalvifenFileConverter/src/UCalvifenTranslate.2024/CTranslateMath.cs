@@ -591,7 +591,7 @@ namespace UCalvifenTranslate
                     case MathFlags.ProgParam:
                         nd = MchChemicalUnit.Value;
                         new CTranslateAscii(
-                            htpr.ComputerMode == TranslateMode.ComputerJisLower ? AsciiMode.JISLowerCase : AsciiMode.JISUpperCase 
+                            htpr.ComputerMode == TranslateMode.ComputerJisLower ? AsciiMode.Lower : AsciiMode.Upper 
                             ).TranslateToKana(
                                 Tuple.Create(new string(nd.Skip(2).Take(nd.Length - 4).ToArray()), braOut, 
                                 new CTranslateToKanaParameters(htpr.ComputerMode == TranslateMode.ComputerJisLower ? "JisLower" : "JisUpper"))

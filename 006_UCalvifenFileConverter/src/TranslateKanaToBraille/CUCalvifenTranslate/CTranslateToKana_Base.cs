@@ -78,7 +78,7 @@ namespace UCalvifenTranslate
             get
             {
                 string c = "　";
-                if (Spacetype != RepresentOfSpace.JapaneseCharacter)
+                if (Spacetype != RepresentOfSpace.Normal)
                 {
                     c = "■";
                 }
@@ -89,7 +89,7 @@ namespace UCalvifenTranslate
                     case TranslateMode.Mathematics:
                     case TranslateMode.ComputerJisLower:
                     case TranslateMode.ComputerJisUpper:
-                        if (Spacetype == RepresentOfSpace.JapaneseCharacter)
+                        if (Spacetype == RepresentOfSpace.Normal)
                         {
                             c = " ";
                         }
@@ -186,7 +186,7 @@ namespace UCalvifenTranslate
         {
             List<char> dat = new List<char>();
 
-            if (Spacetype != RepresentOfSpace.JapaneseCharacter && n >= 5)
+            if (Spacetype != RepresentOfSpace.Normal && n >= 5)
             {
                 dat.AddRange(string.Format("◆{0}◆", n));
                 return dat;

@@ -21,7 +21,7 @@ namespace UCalvifenTranslate
         /// </returns>
         internal override bool IsMyName(ContractLevel Level)
         {
-            if (Level == ContractLevel.Zero) return true;
+            if (Level == ContractLevel.None) return true;
             else return false;
         }
 

@@ -158,7 +158,7 @@ namespace UCalvifenTranslate
                 }
             }
             return Tuple.Create<UEBResult, string>(
-                    (zantei) ? UEBResult.NonPerfect : UEBResult.Failure,
+                    (zantei) ? UEBResult.Success : UEBResult.Failure,
                     s);
         }
         // 短縮来語句5

@@ -264,7 +264,7 @@ namespace UCalvifenTranslate {
       if (efl == TranslateMode.English) {
         tpr.CurrentMode =
           tpr.ToMode =
-          tpr.EnglishMode = TranslateMode.English6;
+          tpr.EnglishMode = TranslateMode.EnglishGradeII_UEB;
         tpr.JapaneseMode = TranslateMode.NonMathematics;
         tpr.FromMode = TranslateMode.Japanese;
       } else {
