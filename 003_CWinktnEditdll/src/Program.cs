@@ -1,5 +1,4 @@
 using RalveTor;
-using static RalveTor.clsAction;
 using UCalvifenTranslate;
 namespace CWinktnEditdll
 {

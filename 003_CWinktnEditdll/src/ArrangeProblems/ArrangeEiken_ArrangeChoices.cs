@@ -3,7 +3,6 @@ namespace CWinktnEditdll
 	using RalveTor;
 	using System.Linq;
 	using System.Text.RegularExpressions;
-	using UWinCourse;
 
 	/// <summary>
 	/// 英検　選択肢のスペース　(A選択肢からスペースを削除する）
@@ -25,7 +24,7 @@ namespace CWinktnEditdll
 				return false;
 			}
 			CCalvifenPram ckp = cpr.Clone();
-			ckp.EditMode = EditMode.Normal;
+			ckp.EditMode = EditMode.Edit_InsertWordWrapWrite;
 			ckp.KindOfEditBook = CKindOfEditBook.Eiken;
 			ckp.ClearNextLinePosition(0);
 			ckp.CurCl = 0;

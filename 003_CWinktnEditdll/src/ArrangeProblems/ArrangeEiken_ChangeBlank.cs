@@ -2,7 +2,6 @@ namespace CWinktnEditdll
 {
 	using RalveTor;
 	using System.Linq;
-	using UWinCourse;
 
 	/// <summary>
 	/// 英検ブランクアレンジ

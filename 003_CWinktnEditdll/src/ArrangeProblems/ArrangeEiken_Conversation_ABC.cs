@@ -3,7 +3,6 @@ namespace CWinktnEditdll
 	using RalveTor;
 	using System.Linq;
 	using System.Text.RegularExpressions;
-	using UWinCourse;
 	/// <summary>
 	/// 対話文の話し手の拡張
 	/// </summary>
@@ -43,7 +42,7 @@ namespace CWinktnEditdll
 		private bool SpeakerABC(CBook cbk, CCalvifenPram cpr)
 		{
 			CCalvifenPram ckp = cpr.Clone();
-			ckp.EditMode = EditMode.Normal;
+			ckp.EditMode = EditMode.Edit_InsertWordWrapWrite;
 			ckp.KindOfEditBook = CKindOfEditBook.Eiken;
 			ckp.Scroll = true;
 			ckp.ClearNextLinePosition(0);
@@ -105,7 +104,7 @@ namespace CWinktnEditdll
 		private bool SpeakerOthers(CBook cbk, CCalvifenPram cpr)
 		{
 			CCalvifenPram ckp = cpr.Clone();
-			ckp.EditMode = EditMode.Normal;
+			ckp.EditMode = EditMode.Edit_InsertWordWrapWrite;
 			ckp.KindOfEditBook = CKindOfEditBook.Eiken;
 			ckp.Scroll = true;
 			ckp.ClearNextLinePosition(0);

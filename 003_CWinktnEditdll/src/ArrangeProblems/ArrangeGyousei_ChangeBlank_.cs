@@ -3,7 +3,6 @@ namespace CWinktnEditdll
 	using RalveTor;
 	using System.Linq;
 	using System.Text.RegularExpressions;
-	using UWinCourse;
 
 	/// <summary>
 	/// 行政書士ブランクアレンジ

@@ -1,7 +1,6 @@
 using RalveTor;
 using System.Linq;
 using System.Text.RegularExpressions;
-using UWinCourse;
 namespace CWinktnEditdll
 {
 	/// <summary>
@@ -24,7 +23,7 @@ namespace CWinktnEditdll
 				return false;
 			}
 			CCalvifenPram ckp = cpr.Clone();
-			ckp.EditMode = EditMode.Normal;
+			ckp.EditMode = EditMode.Edit_InsertWordWrapWrite;
 			ckp.KindOfEditBook = CKindOfEditBook.Eiken;
 			ckp.ClearNextLinePosition(0);
 			ckp.CurCl = 0;

@@ -3,8 +3,6 @@ namespace CWinktnEditdll
 	using RalveTor;
 	using System.Linq;
 	using System.Text.RegularExpressions;
-	using UTable;
-	using UWinCourse;
 
 	/// <summary>
 	/// 臨床検査技師　選択肢のスペース　(A選択肢からスペースを削除する）
@@ -33,7 +31,7 @@ namespace CWinktnEditdll
 				return false;
 			}
 			CCalvifenPram ckp = cpr.Clone();
-			ckp.EditMode = EditMode.Normal;
+			ckp.EditMode = EditMode.Edit_InsertWordWrapWrite;
 			ckp.KindOfEditBook = CKindOfEditBook.Eiken;
 			ckp.ClearNextLinePosition(0);
 			ckp.CurCl = 0;

@@ -2,7 +2,6 @@ namespace CWinktnEditdll
 {
 	using RalveTor;
 	using System.Text.RegularExpressions;
-	using UWinCourse;
 
 	/// <summary>
 	/// 臨床検査技師 ＡＢＣの先頭1文字目のスペースを「＜」に書き換える

@@ -3,7 +3,6 @@ namespace CWinktnEditdll
 	using RalveTor;
 	using System.Linq;
 	using System.Text.RegularExpressions;
-	using UWinCourse;
 
 	/// <summary>
 	/// 臨床アレンジ　もとになる改行コードを書き換える

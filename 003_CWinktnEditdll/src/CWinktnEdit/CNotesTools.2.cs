@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 
 namespace CWinktnEditdll
 {
-    using static UCalvifenTranslate.CUCalvifenTranslate;
 
     abstract class CNotesTools_base
     {

@@ -29,7 +29,7 @@ namespace CWinktnEditdll {
     bool MovePart( CBook cbk, CCalvifenPram cpr, int pg) {
       if ( pg < 1 || pg > cbk.MaxPage()) return false;
       var cp = cpr.Clone();
-      cp.EditMode = EditMode.Edit;
+      cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
       cp.KindOfEditBook = CKindOfEditBook.Eiken;
       cp.Scroll = true;
       cp.ClearNextLinePosition( ALY_BOOK.ORG);
@@ -53,7 +53,7 @@ namespace CWinktnEditdll {
     readonly Regex RgxGTECSmallProblemNumber = new Regex( @"^\s{2}#[A-J]{1,2}4\s{2}");
     bool MovePartA( CBook cbk, CCalvifenPram cpr) {
       var cp = cpr.Clone();
-      cp.EditMode = EditMode.Edit;
+      cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
       cp.KindOfEditBook = CKindOfEditBook.Eiken;
       cp.Scroll = true;
       cp.ClearNextLinePosition( ALY_BOOK.ORG);
@@ -109,7 +109,7 @@ namespace CWinktnEditdll {
     }
     bool MovePartB( CBook cbk, CCalvifenPram cpr) {
       var cp = cpr.Clone();
-      cp.EditMode = EditMode.Edit;
+      cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
       cp.KindOfEditBook = CKindOfEditBook.Eiken;
       cp.Scroll = true;
       cp.ClearNextLinePosition( ALY_BOOK.ORG);
@@ -176,7 +176,7 @@ namespace CWinktnEditdll {
     }
     bool MovePartC( CBook cbk, CCalvifenPram cpr) {
       var cp = cpr.Clone();
-      cp.EditMode = EditMode.Edit;
+      cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
       cp.KindOfEditBook = CKindOfEditBook.Eiken;
       cp.Scroll = true;
       cp.ClearNextLinePosition( ALY_BOOK.ORG);
@@ -245,7 +245,7 @@ namespace CWinktnEditdll {
     }
     bool MoveListeningPartA( CBook cbk, CCalvifenPram cpr) {
       var cp = cpr.Clone();
-      cp.EditMode = EditMode.Edit;
+      cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
       cp.KindOfEditBook = CKindOfEditBook.Eiken;
       cp.Scroll = true;
       cp.ClearNextLinePosition( ALY_BOOK.ORG);
@@ -299,7 +299,7 @@ namespace CWinktnEditdll {
     }
     bool MoveListeningPartCD( CBook cbk, CCalvifenPram cpr) {
       var cp = cpr.Clone();
-      cp.EditMode = EditMode.Edit;
+      cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
       cp.KindOfEditBook = CKindOfEditBook.Eiken;
       cp.Scroll = true;
       cp.ClearNextLinePosition( ALY_BOOK.ORG);

@@ -342,7 +342,7 @@ namespace CWinktnEditdll
         {
             string s = cbk.GetLineString(cpr.CurPg, 0);
             if (!RgxFirstPage.Match(s).Success) return TypeOfResetPageNumber.None;
-            if (cpr.KindOfEditBook < CKindOfEditBook.InfantJust) return TypeOfResetPageNumber.NormalOrUnder;
+            if (cpr.KindOfEditBook < CKindOfEditBook.Exam) return TypeOfResetPageNumber.NormalOrUnder;
 
             int i = cpr.CurPg;
             if (!RgxFirstProblemPage.Match(s).Success)

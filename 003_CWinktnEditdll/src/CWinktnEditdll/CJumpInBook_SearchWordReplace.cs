@@ -62,7 +62,7 @@ namespace CWinktnEditdll
             cpg = cbk.ClonePage( cpr.CurPg );
             if ( !String.IsNullOrWhiteSpace( iswd ) )
             {
-                wpr.EditMode = RalveTor.EditMode.Insert;
+                wpr.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
                 CEditLine wel = new CEditLine();
                 foreach ( char c in iswd )
                 {

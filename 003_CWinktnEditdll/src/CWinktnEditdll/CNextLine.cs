@@ -12,9 +12,8 @@ namespace CWinktnEditdll
             switch (kn)
             {
                 case CKindOfEditBook.Plain:
-                case CKindOfEditBook.Jousyaku:
-                case CKindOfEditBook.Taiseiwa:
-                case CKindOfEditBook.AcquitComp:
+                case CKindOfEditBook.Plain_Japanese:
+                case CKindOfEditBook.Plain_English:
                     return true;
                 default:
                     return false;
@@ -390,9 +389,9 @@ namespace CWinktnEditdll
             switch (kn)
             {
                 case CKindOfEditBook.Exam:
-                case CKindOfEditBook.ExamLong:
-                case CKindOfEditBook.ExamJoy:
-                case CKindOfEditBook.ExamJoyLong:
+                case CKindOfEditBook.Exam_Japanese:
+                case CKindOfEditBook.Exam_English:
+                case CKindOfEditBook.Exam_Math:
                     return true;
                 default:
                     return false;

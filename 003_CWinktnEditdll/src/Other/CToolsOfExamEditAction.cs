@@ -40,7 +40,7 @@ namespace CWinktnEditdll
             CEditLine el = new CEditLine();
             CCalvifenPram cpr2 = cpr.Clone();
             cpr2.KindOfEditBook = cpr.KindOfEditBook < CKindOfEditBook.Exam ? CKindOfEditBook.Plain_English : CKindOfEditBook.Exam_English;
-            cpr2.EditMode = EditMode.Ins;
+            cpr2.EditMode = EditMode.Edit_InsertWordWrapWrite;
             foreach (Char c in ustr.Reverse())
             {
                 cpr2.CurCl = cpr2.LM;
@@ -176,7 +176,7 @@ namespace CWinktnEditdll
         internal override CPage ActionInExam(CBook cbk, CPage cpg, CCalvifenPram cpr, Boolean bsw = true)
         {
             if (cpr.CurLn < cpr.AutoPage) return cpg;
-            if (cpg.PgMode != PageMode.Exam) return cpg;
+            if (cpg.PgMode != PageMode.Page_Normal) return cpg;
             cbk.CopyPage(cpr.CurPg, cpg);
             new CNotesTools().InsertNoteList("auto", cbk, cpr.Clone(), bsw);
             return cpr.SetFromPage(cbk.ClonePage(cpr.CurPg), 0);
@@ -196,7 +196,7 @@ namespace CWinktnEditdll
         internal override CPage ActionInExam(CBook cbk, CPage cpg, CCalvifenPram cpr, Boolean bsw = true)
         {
             if (cpr.CurLn < cpr.AutoPage) return cpg;
-            if (cpg.PgMode != PageMode.Exam) return cpg;
+            if (cpg.PgMode != PageMode.Page_Normal) return cpg;
             cbk.CopyPage(cpr.CurPg, cpg);
             new CNotesTools().InsertNoteList("oldauto", cbk, cpr.Clone(), bsw);
             return cpr.SetFromPage(cbk.ClonePage(cpr.CurPg), 0);
@@ -216,7 +216,7 @@ namespace CWinktnEditdll
         internal override CPage ActionInExam(CBook cbk, CPage cpg, CCalvifenPram cpr, Boolean bsw = true)
         {
             if (cpr.CurLn < cpr.AutoPage) return cpg;
-            if (cpg.PgMode != PageMode.Exam) return cpg;
+            if (cpg.PgMode != PageMode.Page_Normal) return cpg;
             cbk.CopyPage(cpr.CurPg, cpg);
             new CNotesTools().InsertNoteList("autoafterword", cbk, cpr.Clone(), bsw);
             return cpr.SetFromPage(cbk.ClonePage(cpr.CurPg), 0);
@@ -236,7 +236,7 @@ namespace CWinktnEditdll
         internal override CPage ActionInExam(CBook cbk, CPage cpg, CCalvifenPram cpr, Boolean bsw = true)
         {
             if (cpr.CurLn < cpr.AutoPage) return cpg;
-            if (cpg.PgMode != PageMode.Exam) return cpg;
+            if (cpg.PgMode != PageMode.Page_Normal) return cpg;
             cbk.CopyPage(cpr.CurPg, cpg);
             if (!new CNotesTools().MoveNotesToBelowInPage("auto", cbk, cpr.Clone()))
                 cpg = cbk.ClonePage(cpr.CurPg);

@@ -21,7 +21,7 @@ namespace CWinktnEditdll
             if (cbk.MaxPage() < 1) { return false; }
 
             CCalvifenPram pr = cpr.Clone();
-            pr.EditMode = EditMode.INSERT;
+            pr.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.IPA;
             pr.ClearNextLinePosition(0);
             pr.CurCl = 0;

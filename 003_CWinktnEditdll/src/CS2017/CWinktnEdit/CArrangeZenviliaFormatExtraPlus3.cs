@@ -44,7 +44,7 @@ namespace CWinktnEditdll
 
             CCalvifenPram pr = cpr.Clone();
             int n = 6;
-            pr.EditMode = EditMode.INSERT;
+            pr.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.IPA;
             pr.Scroll = true;
             pr.ClearNextLinePosition(0);
@@ -86,7 +86,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
 
             CCalvifenPram pr = cpr.Clone();
-            pr.EditMode = EditMode.INSERT;
+            pr.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.IPA;
             pr.Scroll = true;
             pr.ClearNextLinePosition(0);

@@ -23,7 +23,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
 
             CCalvifenPram pr = cpr.Clone();
-            pr.EditMode = RalveTor.EditMode.INSERT;
+            pr.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.Eiken;
             pr.Scroll = true;
             pr.ClearNextLinePosition(0);
@@ -69,7 +69,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
 
             CCalvifenPram pr = cpr.Clone();
-            pr.EditMode = RalveTor.EditMode.INSERT;
+            pr.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.Eiken;
             pr.Scroll = true;
             pr.ClearNextLinePosition(0);
@@ -103,7 +103,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
 
             CCalvifenPram pr = cpr.Clone();
-            pr.EditMode = RalveTor.EditMode.INSERT;
+            pr.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.Eiken;
             pr.Scroll = true;
             pr.ClearNextLinePosition(0);
@@ -143,7 +143,7 @@ namespace CWinktnEditdll
             string L8 = @"H" + new string('3', cpr.Cell - 2) + @"J";
 
             CCalvifenPram pr = cpr.Clone();
-            pr.EditMode = RalveTor.EditMode.INSERT;
+            pr.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.Eiken;
             pr.Scroll = true;
             pr.ClearNextLinePosition(0);

@@ -21,7 +21,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
 
             CCalvifenPram pr = cpr.Clone();
-            pr.EditMode = RalveTor.EditMode.INSERT;
+            pr.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.Eiken;
             pr.Scroll = true;
             pr.ClearNextLinePosition(0);
@@ -63,7 +63,7 @@ namespace CWinktnEditdll
             string L12 = new string(' ', 6) + new string('3', cpr.Cell-12);
 
             CCalvifenPram pr = cpr.Clone();
-            pr.EditMode = RalveTor.EditMode.INSERT;
+            pr.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             pr.KindOfEditBook = CKindOfEditBook.Eiken;
             pr.Scroll = true;
             pr.ClearNextLinePosition(0);

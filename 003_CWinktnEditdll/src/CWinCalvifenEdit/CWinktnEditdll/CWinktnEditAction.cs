@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices.WindowsRuntime;
-using UBrlEditStruct.Utilty;
 
 namespace CWinktnEditdll
 {
@@ -40,6 +38,8 @@ namespace CWinktnEditdll
         InsertLine,       //!< 現ページ・カーソル位置に空行を挿入
         InsertLineInPage,    //!< ページ内の行に空行を挿入
         InsertLineInPageWithoutLastLine,    //!< ページ内の行に空行を挿入、行数不変・但し最終行の保存ワードは残さない
+        InsertLineInBook,    //!< 冊子内の行に空行を挿入
+        InsertLineToNote,  //!< 注記に空行を挿入
         InsertLineToNoteInPage,    //!< 注記に空行を挿入
         InsertLineToNoteInPageWithoutLastLine,    //!< 注記に空行を挿入
         InsertLineToNoteInBook,    //!< 注記を冊子として空行挿入

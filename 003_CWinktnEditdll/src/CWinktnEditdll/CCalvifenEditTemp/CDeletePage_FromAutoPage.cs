@@ -1,4 +1,3 @@
-using calvifen = UCalvifenTranslate.CInterpritterCalvifen;
 
 using RalveTor;
 

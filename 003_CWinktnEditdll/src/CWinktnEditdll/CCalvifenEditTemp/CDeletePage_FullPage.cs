@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-using calvifen = UCalvifenTranslate.CInterpritterCalvifen;
 
 using RalveTor;
 

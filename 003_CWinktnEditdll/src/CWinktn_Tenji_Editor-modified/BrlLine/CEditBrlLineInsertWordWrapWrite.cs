@@ -19,7 +19,7 @@ namespace CWinktnEditdll
         /// <returns>true:当てはまる</returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.Write)
+            if (act != EditMode.Edit_InsertWordWrapWrite)
                 return false;
             if (cx == 8)
                 return false;

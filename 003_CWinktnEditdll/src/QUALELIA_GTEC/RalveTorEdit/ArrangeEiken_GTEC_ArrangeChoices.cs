@@ -19,7 +19,7 @@ namespace CWinktnEditdll
             if (!IsListening(cbk) && !IsReading(cbk)) { return false; }
 
             CCalvifenPram cp = cpr.Clone();
-            cp.EditMode = EditMode.AsCell;
+            cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
             cp.KindOfEditBook = CKindOfEditBook.Eiken;
             cp.ClearNextLinePosition(0);
             cp.CurCl = 0;

@@ -29,7 +29,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
 
             CCalvifenPram cp = cpr.Clone();
-            cp.EditMode = EditMode.AsCell;
+            cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
             cp.KindOfEditBook = CKindOfEditBook.Eiken;
             cp.Scroll = true;
             cp.ClearNextLinePosition(0);
@@ -62,7 +62,7 @@ namespace CWinktnEditdll
         {
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
             CCalvifenPram cp = cpr.Clone();
-            cp.EditMode = EditMode.AsCell;
+            cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
             cp.KindOfEditBook = CKindOfEditBook.Eiken;
             cp.Scroll = true;
             cp.ClearNextLinePosition(0);
@@ -102,7 +102,7 @@ namespace CWinktnEditdll
         {
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
             CCalvifenPram cp = cpr.Clone();
-            cp.EditMode = EditMode.AsCell;
+            cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
             cp.KindOfEditBook = CKindOfEditBook.Eiken;
             cp.Scroll = true;
             cp.ClearNextLinePosition(0);
@@ -167,7 +167,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
 
             CCalvifenPram cp = cpr.Clone();
-            cp.EditMode = EditMode.AsCell;
+            cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
             cp.KindOfEditBook = CKindOfEditBook.Eiken;
             cp.Scroll = true;
             cp.ClearNextLinePosition(0);
@@ -227,7 +227,7 @@ namespace CWinktnEditdll
         {
             if (pg < 1 || pg > cbk.MaxPage()) { return false; }
             CCalvifenPram cp = cpr.Clone();
-            cp.EditMode = EditMode.AsCell;
+            cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
             cp.KindOfEditBook = CKindOfEditBook.Eiken;
             cp.Scroll = true;
             cp.ClearNextLinePosition(0);
@@ -267,7 +267,7 @@ namespace CWinktnEditdll
             if (!CheckingListeningABC(cbk, cpr, pg)) { return false; }
 
             CCalvifenPram cp = cpr.Clone();
-            cp.EditMode = EditMode.AsCell;
+            cp.EditMode = EditMode.Edit_InsertWordWrapWrite;
             cp.KindOfEditBook = CKindOfEditBook.Eiken;
             cp.Scroll = true;
             cp.ClearNextLinePosition(0);

@@ -38,7 +38,7 @@ namespace CWinktnEditdll
         private bool ChangePartB(RalveTor.CBook cbk, CCalvifenPram cpr)
         {
             CCalvifenPram cCalvifenPram = cpr.Clone();
-            cCalvifenPram.EditMode = RalveTor.EditMode.Changed;
+            cCalvifenPram.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             cCalvifenPram.KindOfEditBook = CKindOfEditBook.Eiken;
             cCalvifenPram.Scroll = true;
             cCalvifenPram.ClearNextLinePosition(0);
@@ -83,7 +83,7 @@ namespace CWinktnEditdll
         private bool ChangePartC(RalveTor.CBook cbk, CCalvifenPram cpr)
         {
             CCalvifenPram cCalvifenPram = cpr.Clone();
-            cCalvifenPram.EditMode = RalveTor.EditMode.Changed;
+            cCalvifenPram.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             cCalvifenPram.KindOfEditBook = CKindOfEditBook.Eiken;
             cCalvifenPram.Scroll = true;
             cCalvifenPram.ClearNextLinePosition(0);
@@ -128,7 +128,7 @@ namespace CWinktnEditdll
         private bool ChangeListeningPartC(RalveTor.CBook cbk, CCalvifenPram cpr)
         {
             CCalvifenPram cCalvifenPram = cpr.Clone();
-            cCalvifenPram.EditMode = RalveTor.EditMode.Changed;
+            cCalvifenPram.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             cCalvifenPram.KindOfEditBook = CKindOfEditBook.Eiken;
             cCalvifenPram.Scroll = true;
             cCalvifenPram.ClearNextLinePosition(0);
@@ -193,7 +193,7 @@ namespace CWinktnEditdll
         private bool ChangeListeningPartD(RalveTor.CBook cbk, CCalvifenPram cpr)
         {
             CCalvifenPram cCalvifenPram = cpr.Clone();
-            cCalvifenPram.EditMode = RalveTor.EditMode.Changed;
+            cCalvifenPram.EditMode = RalveTor.EditMode.Edit_InsertWordWrapWrite;
             cCalvifenPram.KindOfEditBook = CKindOfEditBook.Eiken;
             cCalvifenPram.Scroll = true;
             cCalvifenPram.ClearNextLinePosition(0);

@@ -558,7 +558,7 @@ namespace CWinktnEditdll
                             EditPg = ActionInBook2.ActionInJump(act, book, EditPg, cpram, ktnno);
                             break;
                         case CCalvifenEditAction.SearchNextPageLinePosition:
-                            if (cpram.EditPageMode >= PageMode.PageLines)
+                            if (cpram.EditPageMode >= PageMode.Page_Table)
                             {
                                 break;
                             }
@@ -720,7 +720,7 @@ namespace CWinktnEditdll
  	                                case CCalvifenEditAction.CopyFromCursorToEndInPageLines:
 	                                case CCalvifenEditAction.CopyFromTopToCursorInPageLines:
 	                                case CCalvifenEditAction.ClearFromTopToCursorInPagelines:
-                                        if (cpram.EditPageMode >= PageMode.PageLines)
+                                        if (cpram.EditPageMode >= PageMode.Page_Table)
                                         {
                                             break;
                                         }
@@ -755,7 +755,7 @@ namespace CWinktnEditdll
                                     case CCalvifenEditAction.SetPageLineOfNoteFromTopOrBottom:    // 文末参照行をアンダーラインから割付
                                     case CCalvifenEditAction.SetContentFromUnderline: // アンダーラインから見出し文字をセット
                                     case CCalvifenEditAction.ChangeLineFromBottomToTop:
-                                        if (cpram.EditPageMode >= PageMode.PageLines)
+                                        if (cpram.EditPageMode >= PageMode.Page_Table)
                                         {
                                             break;
                                         }
@@ -1099,16 +1099,16 @@ namespace CWinktnEditdll
         {
             CPage pg = EditPg.Clone();
             CCalvifenPram pram = cpram.Clone();
-            if (pram.EditPageMode == PageMode.ShowTwo || pram.EditPageMode == PageMode.ShowTwo2)
+            if (pram.EditPageMode == PageMode.Page_Normal_Double || pram.EditPageMode == PageMode.Page_Table_Double)
             {
                 pg.ChangeWidthOfPaperWindow(0, pram.Cell / 2);
-                if (pram.EditPageMode == PageMode.ShowTwo)
+                if (pram.EditPageMode == PageMode.Page_Normal_Double)
                 {
-                    pram.EditPageMode = pg.PgMode = PageMode.PageOnePartTwo;
+                    pram.EditPageMode = pg.PgMode = PageMode.Page_Normal;
                 }
-                if (pram.EditPageMode == PageMode.ShowTwo2)
+                if (pram.EditPageMode == PageMode.Page_Table_Double)
                 {
-                    pram.EditPageMode = pg.PgMode = PageMode.PageTwoPartTwo;
+                    pram.EditPageMode = pg.PgMode = PageMode.Page_Table;
                 }
                 pram.Cell /= 2;
                 pram.CurCl = pram.LM;
@@ -1367,19 +1367,19 @@ namespace CWinktnEditdll
                     AlreadyEdit = true;
                     ReviveScreen.Push(EditPg, Param, book);
 
-                    if (cpram.EditMode == EditMode.KanaInsert)
+                    if (cpram.EditMode == EditMode.Edit_InsertWordWrapWrite)
                     {
-                        cpram.EditMode = EditMode.KanaInsertB;
+                        cpram.EditMode = EditMode.Edit_InsertWriteInLine;
                     }
-                    if (cpram.EditMode == EditMode.KanaDrawing)
+                    if (cpram.EditMode == EditMode.Edit_OverWordWrapWrite)
                     {
-                        cpram.EditMode = EditMode.KanaDrawingBraille;
+                        cpram.EditMode = EditMode.Edit_OverWriteInLine;
                     }
 
                     EditMode editword = cpram.EditMode;
                     if (cpram.CurCl == cpram.LM)
                     {
-                        cpram.EditMode = EditMode.KanaDrawingBraille;
+                        cpram.EditMode = EditMode.Edit_OverWriteInLine;
                     }
 
                     EditPg = CalvifenEditLine.EditChar(book, EditPg, cpram, (char)cx, sw);
@@ -1400,7 +1400,7 @@ namespace CWinktnEditdll
                                     cpram.CurCl++;
                                 }
                                 EditMode BrlInsertMode = cpram.EditMode;
-                                cpram.EditMode = EditMode.KanaInsert;
+                                cpram.EditMode = EditMode.Edit_InsertWordWrapWrite;
                                 EditPg = CalvifenEditLine.EditChar(book, EditPg, cpram, (char)cx, sw);
                                 cpram.EditMode = BrlInsertMode;
                                 break;

@@ -16,7 +16,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.InsertLine) return false;
+            if (act != EditMode.Edit_InsertWriteInLine) return false;
             if (cx == '\b') return false;   // 逆鉤
             if (cx == '\r') return false;       // 改行
 
@@ -46,7 +46,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.InsertLine) return false;
+            if (act != EditMode.Edit_InsertWriteInLine) return false;
 
             return cx == '\b';   // 逆鉤;
         }
@@ -71,7 +71,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.InsertLine) return false;
+            if (act != EditMode.Edit_InsertWriteInLine) return false;
 
             return cx == '\r';    // 改行
         }

@@ -17,7 +17,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.OverWriteWordWrap) return false;
+            if (act != EditMode.Edit_OverWordWrapWrite) return false;
             if (cx == '\b') return false;   // 逆鉤
             if (cx == '\r') return false;       // 改行
 
@@ -112,7 +112,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.OverWriteWordWrap) return false;
+            if (act != EditMode.Edit_OverWordWrapWrite) return false;
 
             return cx == '\b';   // 逆鉤
         }
@@ -137,7 +137,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.OverWriteWordWrap) return false;
+            if (act != EditMode.Edit_OverWordWrapWrite) return false;
 
             return cx == '\r';    // 改行
         }

@@ -14,7 +14,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.OverWriteLine) return false;
+            if (act != EditMode.Edit_OverWriteInLine) return false;
             if (cx == '\b') return false;   // 逆鉤
             if (cx == '\r') return false;       // 改行
 
@@ -44,7 +44,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.OverWriteLine) return false;
+            if (act != EditMode.Edit_OverWriteInLine) return false;
 
             return cx == '\b';   // 逆鉤;
         }
@@ -70,7 +70,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool IsMyName(EditMode act, char cx)
         {
-            if (act != EditMode.OverWriteLine) return false;
+            if (act != EditMode.Edit_OverWriteInLine) return false;
 
             return cx == '\r';    // 改行
         }

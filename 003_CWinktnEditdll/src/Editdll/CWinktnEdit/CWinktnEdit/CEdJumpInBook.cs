@@ -50,7 +50,7 @@ namespace CWinktnEditdll
 		/// <returns></returns>
 		protected RalveTor.CPage ToSinglePage(RalveTor.CBook cbk, RalveTor.CPage cpg, CCalvifenPram cpr)
 		{
-			if (cpg.PgMode == RalveTor.PageMode.eMerge)
+			if (cpg.PgMode == RalveTor.PageMode.Page_Normal_Double)
 			{
 				cbk.CopyPage(cpr.CurPg, cpg);
 				cpg = cbk.ClonePage(cpr.CurPg);
@@ -466,7 +466,7 @@ namespace CWinktnEditdll
 		}
 		internal override RalveTor.CPage JumpInBook(RalveTor.CBook cbk, RalveTor.CPage cpg, CCalvifenPram cpr, int jn = 0)
 		{
-			cpg = (cpr.EditPageMode == RalveTor.PageMode.eMerge) ?
+			cpg = (cpr.EditPageMode == RalveTor.PageMode.Page_Normal_Double) ?
 				cbk.DoublePage(cpr.CurPg) : cbk.ClonePage(cpr.CurPg);
 			return cpr.SetFromPage(cpg, 1);
 		}
@@ -775,7 +775,7 @@ namespace CWinktnEditdll
 			if (jn > cbk.MaxPage()) jn = cbk.MaxPage();
 			cpr.CurPg = jn;
 
-			cpg = (cpr.EditPageMode == RalveTor.PageMode.eMerge) ? cbk.DoublePage(cpr.CurPg) : cbk.ClonePage(cpr.CurPg);
+			cpg = (cpr.EditPageMode == RalveTor.PageMode.Page_Normal_Double) ? cbk.DoublePage(cpr.CurPg) : cbk.ClonePage(cpr.CurPg);
 			return cpr.SetFromPage(cpg, 1);
 		}
 	}
@@ -797,7 +797,7 @@ namespace CWinktnEditdll
 			if (cpr.CurPg == cbk.MaxPage()) cbk.AddPage();
 			cpr.CurPg += jn;
 			if (cpr.CurPg > cbk.MaxPage()) cpr.CurPg = cbk.MaxPage();
-			cpg = (cpr.EditPageMode == RalveTor.PageMode.eMerge) ? cbk.DoublePage(cpr.CurPg) : cbk.ClonePage(cpr.CurPg);
+			cpg = (cpr.EditPageMode == RalveTor.PageMode.Page_Normal_Double) ? cbk.DoublePage(cpr.CurPg) : cbk.ClonePage(cpr.CurPg);
 			return cpr.SetFromPage(cpg, 1);
 		}
 	}
@@ -819,7 +819,7 @@ namespace CWinktnEditdll
 				return cpr.SetFromPage(cpg, 1);
 			}
 			cpr.CurPg--;
-			cpg = (cpr.EditPageMode == RalveTor.PageMode.eMerge) ? cbk.DoublePage(cpr.CurPg) : cbk.ClonePage(cpr.CurPg);
+			cpg = (cpr.EditPageMode == RalveTor.PageMode.Page_Normal_Double) ? cbk.DoublePage(cpr.CurPg) : cbk.ClonePage(cpr.CurPg);
 			return cpr.SetFromPage(cpg, 1);
 		}
 	}
@@ -835,7 +835,7 @@ namespace CWinktnEditdll
 		{
 			cbk.CopyPage(cpr.CurPg, cpg);
 
-			if (cpg.PgMode == RalveTor.PageMode.SINGLE)
+			if (cpg.PgMode == RalveTor.PageMode.Page_Normal)
 			{
 				return cpr.SetFromPage(cpg, 1);
 			}
@@ -854,7 +854,7 @@ namespace CWinktnEditdll
 		{
 			cbk.CopyPage(cpr.CurPg, cpg);
 
-			if (cpg.PgMode == RalveTor.PageMode.eMerge)
+			if (cpg.PgMode == RalveTor.PageMode.Page_Normal_Double)
 			{
 				return cpr.SetFromPage(cpg, 1);
 			}

@@ -42,9 +42,9 @@ namespace CWinktnEditdll
     public int RM { get; set; } = 32;
     public bool ISEdit { get; private set; } = true;
     public int UEBLebel { get; set; } = 7;
-    PageMode Edit_Pgmode = PageMode.PageMode;
+    PageMode Edit_Pgmode = PageMode.Page_Normal;
     bool scroll = true;
-    EditMode Edit_Md = EditMode.Insert;
+    EditMode Edit_Md = EditMode.Edit_InsertWordWrapWrite;
     CKindOfEditBook kind = CKindOfEditBook.Plain;
 
     public CCalvifenPram( int cl, int ln )
@@ -215,8 +215,8 @@ namespace CWinktnEditdll
       
       KindOfEditBook = CKindOfEditBook.Exam;
       Period = 2;
-      EditMode = EditMode.Insert;
-      Autopage_EditMode = EditMode.OverWrite;
+      EditMode = EditMode.Edit_InsertWordWrapWrite;
+      Autopage_EditMode = EditMode.Edit_OverWriteInLine;
     }
 
     public CKTNKindOfEdit KindOfEdit { get; set; }
@@ -261,7 +261,7 @@ namespace CWinktnEditdll
     public bool Scroll
     {
       get {
-        if( Edit_Pgmode != PageMode.PageMode ) return false;
+        if( Edit_Pgmode != PageMode.Page_Normal ) return false;
         if( Edel ) return false;
         return scroll; }
       set { scroll = value; }
@@ -275,7 +275,7 @@ namespace CWinktnEditdll
       get { return Edit_Pgmode; }
       set {
         Edit_Pgmode = value;
-        scroll = Edit_Pgmode == PageMode.PageMode ? true : false;
+        scroll = Edit_Pgmode == PageMode.Page_Normal ? true : false;
       }
     }
     public int AutoPage { get; set; } = 1;
@@ -283,8 +283,8 @@ namespace CWinktnEditdll
     public int Period { get; private set; } = 2;
     public bool Indent { get; set; } = true;
     public bool IndentTwoAfterZero { get; set; }
-    public EditMode EditMode { get; set; } = EditMode.Insert;
-    public EditMode Autopage_EditMode { get; set; } = EditMode.OverWrite;
+    public EditMode EditMode { get; set; } = EditMode.Edit_InsertWordWrapWrite;
+    public EditMode Autopage_EditMode { get; set; } = EditMode.Edit_OverWriteInLine;
 
     internal Dictionary<int, int> NextLineTopSpace;
     internal Dictionary<int, int> NextLineTopSpaceForExam;

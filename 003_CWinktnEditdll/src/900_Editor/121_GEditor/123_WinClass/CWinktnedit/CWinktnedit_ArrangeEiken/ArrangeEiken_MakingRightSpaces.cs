@@ -24,7 +24,7 @@ namespace CWinktnEditdll
             if ( cbk.MaxPage() < 1) return false;
 
             CCalvifenPram pw = cpr.Clone();
-            pw.EditMode = EditMode.Overwrite;
+            pw.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pw.KindOfEditBook = CKindOfEditBook.Eiken;
             pw.Scroll = true;
             pw.ClearNextLinePosition(0);
@@ -64,7 +64,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) return 0;
 
             CCalvifenPram pw = cpr.Clone();
-            pw.EditMode = EditMode.Overwrite;
+            pw.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pw.KindOfEditBook = CKindOfEditBook.Eiken;
             pw.Scroll = true;
             pw.ClearNextLinePosition(0);

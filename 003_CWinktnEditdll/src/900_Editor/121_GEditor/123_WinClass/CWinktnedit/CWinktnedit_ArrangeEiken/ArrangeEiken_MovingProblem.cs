@@ -35,7 +35,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) return false;
 
             CCalvifenPram pw = cpr.Clone();
-            pw.EditMode = EditMode.Overwrite;
+            pw.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pw.KindOfEditBook = CKindOfEditBook.Eiken;
             pw.Scroll = true;
             pw.ClearNextLinePosition(0);
@@ -80,7 +80,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) return false;
 
             CCalvifenPram pw = cpr.Clone();
-            pw.EditMode = EditMode.Overwrite;
+            pw.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pw.KindOfEditBook = CKindOfEditBook.Eiken;
             pw.Scroll = true;
             pw.ClearNextLinePosition(0);
@@ -170,7 +170,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) return false;
 
             CCalvifenPram pw = cpr.Clone();
-            pw.EditMode = EditMode.Overwrite;
+            pw.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pw.KindOfEditBook = CKindOfEditBook.Eiken;
             pw.Scroll = true;
             pw.ClearNextLinePosition(0);
@@ -235,7 +235,7 @@ namespace CWinktnEditdll
             if (pg < 1 || pg > cbk.MaxPage()) return false;
 
             CCalvifenPram pw = cpr.Clone();
-            pw.EditMode = EditMode.Overwrite;
+            pw.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pw.KindOfEditBook = CKindOfEditBook.Eiken;
             pw.Scroll = true;
             pw.ClearNextLinePosition(0);
@@ -275,7 +275,7 @@ namespace CWinktnEditdll
             if (!CheckingListeningABC(cbk, cpr, pg)) return false;
 
             CCalvifenPram pw = cpr.Clone();
-            pw.EditMode = EditMode.Overwrite;
+            pw.EditMode = EditMode.Edit_InsertWordWrapWrite;
             pw.KindOfEditBook = CKindOfEditBook.Eiken;
             pw.Scroll = true;
             pw.ClearNextLinePosition(0);

@@ -1,0 +1,5 @@
+namespace CWinktnEditdll {
+  internal static class ALY_BOOK {
+    internal const int ORG = 0;
+  }
+}

@@ -1,0 +1,5 @@
+namespace CWinktnEditdll {
+  internal static class RV {
+    internal const int RVOK = 0;
+  }
+}
