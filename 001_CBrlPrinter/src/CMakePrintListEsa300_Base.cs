@@ -8,7 +8,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Normal) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
 
             bool bb = false;
             var tp = GetTypeOfPrint(cpg).Item1;
@@ -93,7 +93,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Normal) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             return true;
         }
 
@@ -109,7 +109,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Normal) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             AnalyzePrintCommand(cpg);
             if (PrintCommandContained(Type_Print.PlusGuideLine)) return true;
             return cpg.ExistExtendedDots();
@@ -168,7 +168,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Normal) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             if (GetTypeOfPrint(cpg).Item1 != Type_Print.Ten24) return false;
             return true;
         }
@@ -214,7 +214,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Normal) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             AnalyzePrintCommand(cpg);
             return PrintCommandContained(Type_Print.PlusEndLine);
         }

@@ -10,7 +10,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Style_Nomal) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
 
             if (GetTypeOfPrint(cpg).Item1 != Type_Print.OneCondense) return false;
 
@@ -47,7 +47,7 @@ namespace CBrlPrinter
             {
                 if (string.IsNullOrWhiteSpace(pl.Line)) { reverses.Insert(0, pl); continue; }
 
-                List<char> cs = pl.Line.ToList().RotatePie();
+                List<char> cs = chnbrl.RotatePie(pl.Line.ToList());
                 reverses.Insert(0, new PrintLine { Line = new string(cs.ToArray().Reverse().ToArray()), Width = pl.Width });
             }
 

@@ -10,7 +10,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Style_Nomal) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
 
             if (GetTypeOfPrint(cpg).Item1 != Type_Print.PlusOneLineOfNextPage) return false;
 
@@ -63,12 +63,12 @@ namespace CBrlPrinter
                 if (string.IsNullOrEmpty(original)) original = space;
                 if (string.IsNullOrEmpty(nextSpace)) nextSpace = space;
 
-                lines.Add(new PrintLine() { Line = new string(original.ToList().GetFrom14_14_14(nextSpace.ToList(), space.ToList()).ToArray()), Width = 12 });
+                lines.Add(new PrintLine() { Line = new string(chnbrl.GetFrom14_14_14(original.ToList(), nextSpace.ToList(), space.ToList()).ToArray()), Width = 12 });
             }
             else
             {
                 //  次頁の行を引き取って逆転して流しておく
-                lines.Add(new PrintLine { Line = new string(GetBrlLineFromPage(cpg2, 1).ToList().RotatePie().ToArray().Reverse().ToArray()), Width = 30 });
+                lines.Add(new PrintLine { Line = new string(chnbrl.RotatePie(GetBrlLineFromPage(cpg2, 1).ToList()).ToArray().Reverse().ToArray()), Width = 30 });
             }
 
             rOriginal.RemoveRange(0, 2);
@@ -86,8 +86,8 @@ namespace CBrlPrinter
                 if (string.IsNullOrEmpty(sJ3)) sJ3 = space;
                 if (string.IsNullOrEmpty(sJ4)) sJ4 = space;
 
-                lines.Add(new PrintLine { Line = new string(n0.ToList().GetFrom14_14_14(n1.ToList(), n2.ToList()).ToArray()), Width = string.IsNullOrWhiteSpace(sJ3) ? 33 : 21 });
-                if (!string.IsNullOrWhiteSpace(sJ3)) lines.Add(new PrintLine { Line = new string(sJ3.ToList().GetFrom14_14_14(sJ4.ToList(), space.ToList()).ToArray()), Width = 12 });
+                lines.Add(new PrintLine { Line = new string(chnbrl.GetFrom14_14_14(n0.ToList(), n1.ToList(), n2.ToList()).ToArray()), Width = string.IsNullOrWhiteSpace(sJ3) ? 33 : 21 });
+                if (!string.IsNullOrWhiteSpace(sJ3)) lines.Add(new PrintLine { Line = new string(chnbrl.GetFrom14_14_14(sJ3.ToList(), sJ4.ToList(), space.ToList()).ToArray()), Width = 12 });
             }
 
             return lines;

@@ -9,7 +9,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Style_Nomal) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
 
             if (GetTypeOfPrint(cpg).Item1 != Type_Print.TwoDouble) return false;
 

@@ -9,7 +9,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.ISO7085) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             return true;
         }
         public override BrlPrinterCode PageCode(CPage cpg)
@@ -59,7 +59,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.ISO7085) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             AnalyzePrintCommand(cpg);
             if (PrintCommandContained(Type_Print.PlusGuideLine)) return true;
             return cpg.ExistExtendedDots();
@@ -113,7 +113,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.ISO7085) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             AnalyzePrintCommand(cpg);
             if (PrintCommandContained(Type_Print.PlusEndLine)) return true;
             return false;
@@ -161,7 +161,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.ISO7085) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             if (GetTypeOfPrint(cpg, 1).Item1 != Type_Print.PlusEndOfBook) return false;
             return true;
         }
@@ -247,7 +247,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.ISO7085) return false;
+            if (stp != Style_Print.Style_OneSide) return false;
             if (GetTypeOfPrint(cpg, 1).Item1 != Type_Print.PlusFrameClosed) return false;
             return true;
         }

@@ -2,19 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalveTor;
-using chnbrl = CEmbossMotorDriver;
 
 namespace CBrlPrinter {
 	public class CMakePrintListEsa300x2A_TestNormalWithExtendedDots : CMakePrintList_Base {
 		public override bool IsMyName( Style_Print stp , CPage cpg ) {
-			if ( stp != Style_Print.Style_Normal ) {
+			if ( stp != Style_Print.Style_OneSide ) {
 				return false;
 			}
 			var bRet = false;
 			var pz = GetTypeOfPrint( cpg , 0 );
 			switch ( pz.Item1 ) {
-				case Type_Print.Type_Print_Point: { bRet = true; break; }
-				case Type_Print.Type_Print_ExtendDot: { bRet = true; break; }
+				case Type_Print.Normal: { bRet = true; break; }
+				case Type_Print.WithExtendedDots: { bRet = true; break; }
 			}
 			return bRet;
 		}

@@ -4,7 +4,7 @@ using RalveTor;
 namespace CBrlPrinter {
 	public class CMakePrintListEsa300x2_Normal : CMakePrintList_Base {
 		public override bool IsMyName( Style_Print stp , CPage cpg ) {
-			if ( stp == Style_Print.Style_Normal ) {
+			if ( stp == Style_Print.Style_OneSide ) {
 				return true;
 			} else {
 				return false;

@@ -36,7 +36,7 @@ namespace CBrlPrinter
         /// </summary>
         /// <param name="cpg1">表面のページ</param>
         /// <param name="cpg2">裏面のページ</param>
-        protected bool AnalyzePrintCommand(CPage cpg1, CPage cpg2)
+        protected bool AnalyzePrintCommand(CPage cpg1, CPage cpg2 = null)
         {
             this.Analysis = new CAnalzePrintCommand(cpg1, cpg2);
             return this.Analysis.Analyze();

@@ -8,7 +8,7 @@ namespace CBrlPrinter
     {
         public override bool IsMyName(Style_Print stp, RalveTor.CPage cpg)
         {
-            if (stp != Style_Print.Style_Normal)
+            if (stp != Style_Print.Style_OneSide)
             { return false; }
 
             AnalyzePrintCommand(cpg);

@@ -139,7 +139,7 @@ namespace CBrlPrinter
         ln = ln * 10 + (chr2 - '0');
       }
       if (ln < 1 || ln > Page.Line) return Type_Print.None;
-      ret = (ln < Page.Line ? Type_Print.PlusInnLine : Type_Print.PlusFrameLine);
+      ret = (ln < Page.Line ? Type_Print.PlusBetweenLines : Type_Print.PlusEndLine);
 
       string strsp = m.Value;
       int curveStop = 0;  // 출력할 선의 열의 시작위치
@@ -376,7 +376,7 @@ namespace CBrlPrinter
     {
       var ret = ExtendedLst.Where(t => t.Typ == exc).FirstOrDefault();
       if (ret == null)
-        return new ExtendedBrlPrintCommand() { Typ = (Page.ExistExtendedDots() ? Type_Print.PlusExtendedDots : Type_Print.None) };
+        return new ExtendedBrlPrintCommand() { Typ = (Page.ExistExtendedDots() ? Type_Print.WithExtendedDots : Type_Print.None) };
       else
         return ret;
     }

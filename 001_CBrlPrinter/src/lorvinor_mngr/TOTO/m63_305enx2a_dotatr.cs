@@ -22,15 +22,15 @@ namespace CBrlPrinter
     /// <returns></returns>
     public override bool IsMyName(Style_Print stp, CPage cpg)
     {
-      if (stp != Style_Print.General)
+      if (stp != Style_Print.Style_OneSide)
         return false;		// 印刷スタイルが異なる
 
       bool rt = false;
-      Tuple<Type_Print, int, int, int> t = GetTypeOfPrint(cpg, 0); // 拡張文字とdotを印刷
+      Tuple<Type_Print, int, int, int, bool, bool> t = GetTypeOfPrint(cpg, 0); // 拡張文字とdotを印刷
       switch (t.Item1)
       {
-        case Type_Print.EX3_DOT://3拡張 + Dot(通常点字文字記号)
-        case Type_Print.DOT://通常点字 Dot(通常点字文字記号)
+        case Type_Print.WithExtendedDots://3拡張 + Dot(通常点字文字記号)
+        case Type_Print.Normal://通常点字 Dot(通常点字文字記号)
           rt = true;
           break;
       }

@@ -15,7 +15,7 @@ namespace CBrlPrinter
         /// <returns></returns>
         public override bool IsMyName(Style_Print stp, CPage cpg)
         {
-            if (stp != Style_Print.Style_Single)
+            if (stp != Style_Print.Style_OneSide)
             {
                 return false;
             }
