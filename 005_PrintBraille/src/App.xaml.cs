@@ -18,15 +18,15 @@ namespace CPrinterBrailleU
     {
         public int BrlPort { get; set; } = 1;
         public int BrlSpeed { get; set; } = 9600;
-        public brlprinter BrlDevice { get; set; } = brlprinter.SHARP4X;
+        public brlprinter BrlDevice { get; set; } = brlprinter.esa721;
         public bool SecondPrinter { get; set; }
         public int SecondPort { get; set; } = 1;
         public int SecondSpeed { get; set; } = 9600;
-        public brlprinter SecondDevice { get; set; } = brlprinter.SHARP4X;
+        public brlprinter SecondDevice { get; set; } = brlprinter.esa721;
         public bool ThirdPrinter { get; set; }
         public int ThirdPort { get; set; } = 1;
         public int ThirdSpeed { get; set; } = 9600;
-        public brlprinter ThirdDevice { get; set; } = brlprinter.ESASOLO;
+        public brlprinter ThirdDevice { get; set; } = brlprinter.ten100;
         public bool AutoPrint { get; set; } = true;
         public bool AutoPrintNewFile { get; set; } = true;
         public bool AutoAppendFile { get; set; } = true;
@@ -38,20 +38,20 @@ namespace CPrinterBrailleU
         public CBraillePrintPram(string strpth)
         {
             StartPath = strpth;
-            for (brlprinter ij = brlprinter.SHARP4X; ij < brlprinter.END; ++ij)
+            for (brlprinter ij = brlprinter.esa721; ij < brlprinter.PrinterEnd; ++ij)
             {
                 brlprn.Add(ij.ToString(), ij);
             }
         }
         public void ClearPram()
         {
-            BrlDevice = brlprinter.SHARP4X;
+            BrlDevice = brlprinter.esa721;
             BrlPort = 1;
             BrlSpeed = 9600;
-            SecondDevice = brlprinter.SHARP4X;
+            SecondDevice = brlprinter.esa721;
             SecondPort = 1;
             SecondSpeed = 9600;
-            ThirdDevice = brlprinter.ESASOLO;
+            ThirdDevice = brlprinter.ten100;
             ThirdPort = 1;
             ThirdSpeed = 9600;
             PrintKindOfPage = 1;

@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Drawing.Printing;
-using Win32Enum2.PrinterHelper;
-using Win32Enum2.Enums;
 using System.Windows.Xps.Packaging;
 using CPrinterBrailleU;
 using CBrlPrinter;
@@ -40,7 +38,7 @@ namespace CPrinterBrailleU
         {
             cpr.BrlPort = 1;
             cpr.BrlSpeed = 9600;
-            cpr.BrlDevice = brlprinter.SHARP4X;
+            cpr.BrlDevice = brlprinter.esa721;
             init();
         }
 
@@ -126,13 +124,13 @@ namespace CPrinterBrailleU
             }
             int cnt = 0;
             var dc = cpr.BrlDevice;
-            getBrlDevice.Add(dc == brlprinter.ESASOLO ? "ESASOLO" : dc.ToString().ToUpper());
+            getBrlDevice.Add(dc == brlprinter.ten100 ? "ESASOLO" : dc.ToString().ToUpper());
             LBrldvc.Add(cnt++, dc);
             foreach (var bd in CBrlPrinter.CBrlPrinterFactory.GetBrlDevice())
             {
                 if(dc != bd)
                 {
-                    getBrlDevice.Add(bd == brlprinter.ESASOLO ? "ESASOLO" : bd.ToString().ToUpper());
+                    getBrlDevice.Add(bd == brlprinter.ten100 ? "ESASOLO" : bd.ToString().ToUpper());
                     LBrldvc.Add(cnt++, bd);
                 }
             }

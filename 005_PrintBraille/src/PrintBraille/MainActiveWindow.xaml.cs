@@ -59,7 +59,7 @@ namespace CPrinterBrailleU
         private List<CRecordFile> RecordList = new List<CRecordFile>();     // 印刷の予約
         private List<CWatchingFile> WatchingList = new List<CWatchingFile>(); // ファイル更新を検知
 
-        private Dictionary<Style_Print, string> PrintStyleName = new Dictionary<Style_Print, string> { { Style_Print.F, "片面" }, { Style_Print.R, "両面表" }, { Style_Print.V, "両面裏" }, { Style_Print.D, "両面" }, };
+        private Dictionary<Style_Print, string> PrintStyleName = new Dictionary<Style_Print, string> { { Style_Print.Style_OneSide, "片面" }, { Style_Print.Style_RightSide, "両面表" }, { Style_Print.Style_UnderSide, "両面裏" }, { Style_Print.Style_DoubleSided, "両面" }, };
 
         private int GetFilesLst_Pos;
 
@@ -148,6 +148,9 @@ namespace CPrinterBrailleU
             }
             PrintPram.Load();
             if (PrintPram.BrlSpeed < 4800) PrintPram.BrlSpeed = 9600;
+            AutoPrint = PrintPram.AutoPrint;
+            AutoPrintNewFile = PrintPram.AutoPrintNewFile;
+            AutoAppendFile = PrintPram.AutoAppendFile;
 
             if (PrintBook != null) PrintBook.Exit();
             PrintBook = new CPrintBrlBook(PrintPram.BrlDevice, PrintPram.BrlPort, PrintPram.BrlSpeed);
@@ -160,7 +163,7 @@ namespace CPrinterBrailleU
 
             SettingBtn.Content = "プリンタの設定";
             SettingBtn.ContextMenu = ContextMenuOfTestPrint();
-            SettingTxt.Text = (PrintPram.BrlDevice == brlprinter.ESASOLO ? "ESASOLO" : PrintPram.BrlDevice.ToString().ToUpper()) + ": Com" + PrintPram.BrlPort.ToString() + ", " + PrintPram.BrlSpeed.ToString();
+            SettingTxt.Text = (PrintPram.BrlDevice == brlprinter.ten100 ? "ESASOLO" : PrintPram.BrlDevice.ToString().ToUpper()) + ": Com" + PrintPram.BrlPort.ToString() + ", " + PrintPram.BrlSpeed.ToString();
 
             RecordBtn.ContextMenu = ContextMenuOfGetRecordFiles();
             RecordBtn.Content = $"登録：{RecordList.Count()}";
@@ -255,15 +258,15 @@ namespace CPrinterBrailleU
 
         private Style_Print SetPrintStyle(CBook bk)
         {
-            Style_Print style = Style_Print.F;
+            Style_Print style = Style_Print.Style_OneSide;
 
             if (PrintBook == null) return style;
             if (bk == null) return style;
 
-            style = PrintBook.DoubleSided ? Style_Print.D : Style_Print.F;
+            style = PrintBook.DoubleSided ? Style_Print.Style_DoubleSided : Style_Print.Style_OneSide;
 
             // 40マス行の考慮
-            if (bk.Line > 20) return Style_Print.F;
+            if (bk.Line > 20) return Style_Print.Style_OneSide;
 
             return style;
         }
@@ -357,9 +360,8 @@ namespace CPrinterBrailleU
             bool fit = true;
             switch (PrintPram.BrlDevice)
             {
-            case brlprinter.ESA721:
-            case brlprinter.ESA401:
-            case brlprinter.BailOla:
+            case brlprinter.esa721:
+            case var _ when !PrintBook.SizeA4:
                 fit = cl <= 32;
                 break;
             default:
@@ -483,7 +485,7 @@ namespace CPrinterBrailleU
         private void BtnStyle_Click(object sender, RoutedEventArgs e)
         {
             if (task_sw) return;
-            PrintStyle = PrintBook?.ChangePrintStyle(PrintStyle) ?? Style_Print.F;
+            PrintStyle = PrintBook?.ChangePrintStyle(PrintStyle) ?? Style_Print.Style_OneSide;
             BtnStyle.Content = PrintStyleName.ContainsKey(PrintStyle) ? PrintStyleName[PrintStyle] : "None";
             PrintBook?.SetPrintStyle(PrintStyle);
         }
@@ -1065,11 +1067,9 @@ namespace CPrinterBrailleU
                 ln = 24;
                 switch (PrintPram.BrlDevice)
                 {
-                case brlprinter.ESA721:
-                case brlprinter.ESA401:
-                case brlprinter.BailOla:
-                case brlprinter.ESASOLO:
-                case brlprinter.BraillePrinterB:
+                case brlprinter.esa721:
+                case brlprinter.ten100:
+                case var _ when !PrintBook.SizeA4:
                     cl = 32;
                     ln = 22;
                     break;
@@ -1080,7 +1080,7 @@ namespace CPrinterBrailleU
 
             if(!gp)
             {
-                if(PrintStyle == Style_Print.D) {
+                if(PrintStyle == Style_Print.Style_DoubleSided) {
                     if (ln == 22) ln = 18;
                     if (ln == 24) ln = 20;
                 }
@@ -1089,8 +1089,8 @@ namespace CPrinterBrailleU
             }
             else
             {
-                if(PrintPram.BrlDevice != brlprinter.ESA721 && PrintPram.BrlDevice != brlprinter.BrlInkv &&
-                   PrintPram.BrlDevice != brlprinter.ESASOLO)
+                if(PrintPram.BrlDevice != brlprinter.esa721 && !PrintBook.Graph &&
+                   PrintPram.BrlDevice != brlprinter.ten100)
                 {
                     System.Windows.MessageBox.Show(PrintPram.BrlDevice.ToString() + " では、点図を印刷できません。");
                     return;
@@ -1147,7 +1147,7 @@ namespace CPrinterBrailleU
                 tbk.SetLineString(1, ln-1, bs);     // 22
             }
 
-            if(PrintStyle == Style_Print.D)
+            if(PrintStyle == Style_Print.Style_DoubleSided)
             {
                 tbk.AddPage();
                 i = 1;
@@ -1537,7 +1537,7 @@ namespace CPrinterBrailleU
             PrintStyle = SetPrintStyle(cbk);
             PrintBook.SetPrintStyle(PrintStyle);
             BtnStyle.Content = PrintStyleName.ContainsKey(PrintStyle) ? PrintStyleName[PrintStyle] : "None";
-            SettingTxt.Text = (PrintPram.BrlDevice == brlprinter.ESASOLO ? "ESASOLO" : PrintPram.BrlDevice.ToString().ToUpper()) + ": Com" + PrintPram.BrlPort.ToString() + ", " + PrintPram.BrlSpeed.ToString();
+            SettingTxt.Text = (PrintPram.BrlDevice == brlprinter.ten100 ? "ESASOLO" : PrintPram.BrlDevice.ToString().ToUpper()) + ": Com" + PrintPram.BrlPort.ToString() + ", " + PrintPram.BrlSpeed.ToString();
 
         }
     }
