@@ -1,0 +1,160 @@
+using System.Text;
+using KootaKun8;
+using RalveTor;
+using Xunit;
+
+namespace Winktn.Tests
+{
+    public class ShelfTests : IDisposable
+    {
+        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ShelfTests_" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly CShelf shelf = new CShelf();
+
+        public void Dispose() => Directory.Delete(dir, true);
+
+        private static string NabPage(string l0, string l1) => l0 + "\r\n" + l1 + string.Concat(Enumerable.Repeat("\r\n ", 8)) + "\r\n";
+
+        private static byte[] BesFile(string magic, int len, int pages, params byte[] body)
+        {
+            var h = Enumerable.Repeat((byte)0x20, len).ToArray();
+            Encoding.ASCII.GetBytes($"{magic}2026/01/01    3310    {pages - 1,5}").CopyTo(h, 0);
+            if (magic == "%BET400%") h[0x400] = 0xFF;
+            return h.Concat(body).ToArray();
+        }
+
+        private static byte[] BesPage(params byte[] body) => BitConverter.GetBytes((ushort)(body.Length + 2)).Concat(body).ToArray();
+
+        private static readonly byte[] BesBody = Enumerable.Repeat((byte)0xA0, 28).Concat(new byte[] { 0xDC, 0xA1, 0xFE,
+            0xC0, 0xA3, 0xB1, 0xAE, 0xA0, 0xA7, 0xAA, 0xBD, 0xB1, 0x0D, 0xFE, 0x0D, 0xFE, 0xB1, 0xBD, 0xB9, 0xFE, 0x0C }).ToArray();
+
+        private static string KmlLine(string rightface, string ext = null, string back = null) => "<line cr=on>\n<rightface>\n" + rightface
+            + "\n</rightface>\n" + (ext == null ? "" : "<extention>\n" + ext + "\n</extention>\n")
+            + (back == null ? "" : "<backface>\n" + back + "\n</backface>\n") + "</line>\n";
+
+        // Writes a small sample file of the given kind, as formats.md lays it out.
+        private string Make(string ext, string stem = null)
+        {
+            var f = Path.Combine(dir, (stem ?? ext.Substring(1)) + ext);
+            switch (ext)
+            {
+                case ".nab":
+                case ".bse":
+                    File.WriteAllText(f, "3210\r\n" + NabPage("                            #A", ",NAB TEST") + NabPage("=#B;L=", "END"));
+                    break;
+                case ".kml":
+                    File.WriteAllText(f, "<kootakun version=\"10\">\n<brlbook filename=\"x\" cells=\"32\" lines=\"10\">\n<page>\n" + KmlLine("  #A")
+                        + KmlLine(",KML TEST", " B^G", " AC") + string.Concat(Enumerable.Repeat(KmlLine(""), 8)) + "</page>\n</brlbook>\n</kootakun>\n");
+                    break;
+                case ".bes":
+                    File.WriteAllBytes(f, BesFile("%BET400%", 0x401, 1, BesPage(BesBody)));
+                    break;
+                case ".bet":
+                    File.WriteAllBytes(f, BesFile("%BET200%", 512, 2, 0xFD, 0xA0, 0xA0, 0xDC, 0xA1, 0xFE, 0xB9, 0xB5, 0xAE, 0x0D, 0xFE, 0x0C,
+                        0xFD, 0xA0, 0xA0, 0xDC, 0xA3, 0xFE, 0x1A));
+                    break;
+                case ".brl":
+                    File.WriteAllText(f, ",BRL TEST\r\n\r\nSECOND\r\n");
+                    break;
+                case ".edl":
+                    File.WriteAllText(f, "EDELB5,30,53\r\n1ADADAJAJ\r\n2AJAJBABA\r\n");
+                    break;
+            }
+            return f;
+        }
+
+        [Theory]
+        [InlineData(".nab", 10, 2, ",NAB TEST", " B^G")]
+        [InlineData(".bse", 10, 2, ",NAB TEST", null)]
+        [InlineData(".kml", 10, 1, ",KML TEST", " B^G")]
+        [InlineData(".bes", 10, 1, ",BES LINE", null)]
+        [InlineData(".bet", 10, 2, "DOS", null)]
+        [InlineData(".brl", 22, 1, ",BRL TEST", null)]
+        public void LoadBrailleFile_ReadsEachFormat(string ext, int lines, int pages, string line1, string dots)
+        {
+            var f = Make(ext);
+            if (ext == ".nab") File.WriteAllBytes(Path.ChangeExtension(f, ".gnb"), new byte[] { 2, 0, 0x20, 0xE4, 0, 0, 0, 0, 0, 0, 0 });
+            var cbk = shelf.LoadBrailleFile(f);
+            Assert.Equal((32, lines, pages), (cbk.Cell, cbk.Line, cbk.Page));
+            Assert.Equal(line1, cbk.GetBrlLine(1, 1).TrimEnd());
+            Assert.Equal(dots, cbk.NthPage(1).GetExtendedDotsLine(1)?.TrimEnd());
+            Assert.Equal(f, cbk.FileName);
+        }
+
+        [Fact]
+        public void LoadBrailleFile_NabReadsReversePageAndEdelSheets()
+        {
+            var f = Make(".nab");
+            Directory.CreateDirectory(Path.Combine(dir, "nab_Edel"));
+            File.WriteAllText(Path.Combine(dir, "nab_Edel", "nab_Edel002_1.edl"), "EDELB5,30,53\r\n1ADADAJAJ\r\n2AJAJBABA\r\n");
+            var cbk = shelf.LoadBrailleFile(f);
+            Assert.Equal(new[] { false, true }, new[] { cbk.PageReverse(1), cbk.PageReverse(2) });
+            Assert.Equal(new List<int> { 2 }, cbk.AllEdelPageList(1, 2));
+            Assert.Equal(new[] { "EDELB5,30,53", "1ADADAJAJ", "2AJAJBABA" }, cbk.GetEdelForEdlFile(2));
+        }
+
+        [Fact]
+        public void LoadBrailleFile_ReadsBesLineAndPageEnds()
+        {
+            var cbk = shelf.LoadBrailleFile(Make(".bes"));
+            Assert.Equal("#A", cbk.GetBrlLine(1, 0).Trim());
+            Assert.Equal((true, false, "END"), (cbk.LineCR(1, 1), cbk.LineCR(1, 3), cbk.GetBrlLine(1, 3).TrimEnd()));
+            Assert.True(cbk.PageFF(1));
+        }
+
+        [Fact]
+        public void LoadBrailleFile_KmlReadsBackFace()
+        {
+            var cbk = shelf.LoadBrailleFile(Make(".kml"));
+            Assert.Equal(" KM", cbk.NthPage(1).GetBackFaceLine(1).TrimEnd());
+            Assert.True(cbk.LineCR(1, 1));
+        }
+
+        [Fact]
+        public void LoadBrailleFile_EdlGivesOneFigurePage()
+        {
+            var cbk = shelf.LoadBrailleFile(Make(".edl"));
+            Assert.Equal((32, 22, 1), (cbk.Cell, cbk.Line, cbk.Page));
+            Assert.Equal(new[] { "EDELB5,30,53", "1ADADAJAJ", "2AJAJBABA" }, cbk.GetEdelForEdlFile(1));
+        }
+
+        [Theory]
+        [InlineData(".nab", " B^G")]
+        [InlineData(".bse", null)]
+        [InlineData(".kml", " B^G")]
+        [InlineData(".brl", null)]
+        public void SaveBrailleFile_LoadsBack(string ext, string dots)
+        {
+            var cbk = new CBook(32, 22, 1);
+            cbk.AddPage();
+            cbk.SetLineString(1, 1, ",SAVE TEST");
+            cbk.SetLineString(2, 3, "PAGE TWO");
+            cbk.NthPage(1).SetInterLine(1, " B^G");
+            var f = Path.Combine(dir, "saved" + ext);
+            Assert.True(shelf.SaveBrailleFile(cbk, f));
+            var back = shelf.LoadBrailleFile(f);
+            Assert.Equal((32, 22, 2), (back.Cell, back.Line, back.Page));
+            Assert.Equal(",SAVE TEST", back.GetBrlLine(1, 1).TrimEnd());
+            Assert.Equal("PAGE TWO", back.GetBrlLine(2, 3).TrimEnd());
+            Assert.Equal(dots, back.NthPage(1).GetExtendedDotsLine(1)?.TrimEnd());
+        }
+
+        [Theory]
+        [InlineData(".nab", 32)]
+        [InlineData(".bse", 32)]
+        [InlineData(".bes", 32)]
+        [InlineData(".bet", 32)]
+        [InlineData(".edl", 32)]
+        [InlineData(".kml", 0)]
+        [InlineData(".brl", 0)]
+        public void CellsOfBook_ReadsEachKind(string ext, int cells)
+        {
+            Assert.Equal(cells, shelf.CellsOfBook(Make(ext)));
+        }
+
+        [Fact]
+        public void CellsOfBook_MissingFileIsMinusOne()
+        {
+            Assert.Equal(-1, shelf.CellsOfBook(Path.Combine(dir, "none.nab")));
+        }
+    }
+}
