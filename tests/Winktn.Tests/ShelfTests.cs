@@ -40,6 +40,7 @@ namespace Winktn.Tests
                 case ".nab":
                 case ".bse":
                     File.WriteAllText(f, "3210\r\n" + NabPage("                            #A", ",NAB TEST") + NabPage("=#B;L=", "END"));
+                    if (ext == ".nab") File.WriteAllBytes(Path.ChangeExtension(f, ".gnb"), new byte[] { 2, 0, 0x20, 0xE4, 0, 0, 0, 0, 0, 0, 0 });
                     break;
                 case ".kml":
                     File.WriteAllText(f, "<kootakun version=\"10\">\n<brlbook filename=\"x\" cells=\"32\" lines=\"10\">\n<page>\n" + KmlLine("  #A")
@@ -72,7 +73,6 @@ namespace Winktn.Tests
         public void LoadBrailleFile_ReadsEachFormat(string ext, int lines, int pages, string line1, string dots)
         {
             var f = Make(ext);
-            if (ext == ".nab") File.WriteAllBytes(Path.ChangeExtension(f, ".gnb"), new byte[] { 2, 0, 0x20, 0xE4, 0, 0, 0, 0, 0, 0, 0 });
             var cbk = shelf.LoadBrailleFile(f);
             Assert.Equal((32, lines, pages), (cbk.Cell, cbk.Line, cbk.Page));
             Assert.Equal(line1, cbk.GetBrlLine(1, 1).TrimEnd());
@@ -155,6 +155,110 @@ namespace Winktn.Tests
         public void CellsOfBook_MissingFileIsMinusOne()
         {
             Assert.Equal(-1, shelf.CellsOfBook(Path.Combine(dir, "none.nab")));
+        }
+
+        private static CBook Book(int lines, params string[] line1)
+        {
+            var cbk = new CBook(32, lines, 1);
+            for (int pg = 1; pg <= line1.Length; pg++)
+            {
+                if (pg > 1) cbk.AddPage();
+                cbk.SetLineString(pg, 1, line1[pg - 1]);
+            }
+            return cbk;
+        }
+
+        private static string Line1s(CBook cbk) => string.Join(" ", Enumerable.Range(1, cbk.Page).Select(pg => cbk.GetBrlLine(pg, 1).Trim()));
+
+        [Theory]
+        [InlineData(".nab", "NAB TEST END NAB TEST END", " B^G")]
+        [InlineData(".bes", "NAB TEST END BES LINE", null)]
+        [InlineData(".kml", "NAB TEST END KML TEST", " B^G")]
+        public void LoadPlusBrailleFile_AppendsPages(string ext, string line1s, string dots)
+        {
+            var cbk = shelf.LoadBrailleFile(Make(".nab", "first"));
+            Assert.True(shelf.LoadPlusBrailleFile(cbk, Make(ext, "plus")));
+            Assert.Equal(line1s, Line1s(cbk).Replace(",", ""));
+            Assert.Equal(dots, cbk.NthPage(3).GetExtendedDotsLine(1)?.TrimEnd());
+        }
+
+        [Fact]
+        public void SaveBrailleFile_NabOfFewerThanTenLines()
+        {
+            var f = Path.Combine(dir, "nine.nab");
+            Assert.True(shelf.SaveBrailleFile(Book(9, "NINE"), f));
+            Assert.Equal((32, 9, "NINE"), (shelf.CellsOfBook(f), shelf.LoadBrailleFile(f).Line, shelf.LoadBrailleFile(f).GetBrlLine(1, 1).Trim()));
+        }
+
+        [Fact]
+        public void LoadBrailleFile_BesEmptyPageIsFormFeed()
+        {
+            var f = Path.Combine(dir, "empty.bes");
+            File.WriteAllBytes(f, BesFile("%BET400%", 0x401, 2, BesPage(BesBody).Concat(BesPage(0x0C)).ToArray()));
+            var cbk = shelf.LoadBrailleFile(f);
+            Assert.Equal(2, cbk.Page);
+            Assert.True(cbk.PageFF(2));
+        }
+
+        [Fact]
+        public void AddBook_AppendsPageRange()
+        {
+            Assert.Equal("A1 B2 B3", Line1s(shelf.AddBook(Book(22, "A1"), Book(22, "B1", "B2", "B3"), 2, 3)));
+        }
+
+        [Fact]
+        public void SubBook_TakesPageRange()
+        {
+            Assert.Equal("B2 B3", Line1s(shelf.SubBook(Book(22, "B1", "B2", "B3"), 2, 3)));
+        }
+
+        [Fact]
+        public void InsertBook_InsertsBeforeCurrentPage()
+        {
+            Assert.Equal("A1 B2 A2", Line1s(shelf.InsertBook(Book(22, "A1", "A2"), 2, Book(22, "B1", "B2"), 2, 2)));
+        }
+
+        [Fact]
+        public void ChangeLine_ReflowsLinesToNewPageLength()
+        {
+            var cbk = Book(22);
+            for (int ln = 1; ln < 22; ln++) cbk.SetLineString(1, ln, "L" + ln);
+            var nb = shelf.ChangeLine(cbk, 18);
+            Assert.Equal((18, 2), (nb.Line, nb.Page));
+            Assert.Equal(("L17", "L18", "L21"), (nb.GetBrlLine(1, 17).Trim(), nb.GetBrlLine(2, 1).Trim(), nb.GetBrlLine(2, 4).Trim()));
+        }
+
+        [Fact]
+        public void ChangeLineToDeleteBottomLines_CutsEachPage()
+        {
+            var cbk = Book(22, "ONE", "TWO");
+            cbk.SetLineString(2, 19, "KEEP");
+            cbk.SetLineString(2, 21, "DROP");
+            var nb = shelf.ChangeLineToDeleteBottomLines(cbk, 20);
+            Assert.Equal((20, 2, 20), (nb.Line, nb.Page, nb.PageLine(2)));
+            Assert.Equal(("TWO", "KEEP"), (nb.GetBrlLine(2, 1).Trim(), nb.GetBrlLine(2, 19).Trim()));
+        }
+
+        [Fact]
+        public void SaveEdelPage_LoadEdelFile_RoundTrip()
+        {
+            var cbk = shelf.LoadBrailleFile(Make(".edl"));
+            var f = Path.Combine(dir, "page.edl");
+            Assert.True(shelf.SaveEdelPage(cbk, 1, f));
+            var other = Book(22, "TEXT");
+            Assert.False(shelf.SaveEdelPage(other, 1, Path.Combine(dir, "none.edl")));
+            Assert.True(shelf.LoadEdelFile(other, 1, f));
+            Assert.Equal(cbk.GetEdelForEdlFile(1), other.GetEdelForEdlFile(1));
+        }
+
+        [Fact]
+        public void RunEdel_ReloadsFigureEditedByEditor()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "stubs", "edel-editor"))) root = Path.GetDirectoryName(root);
+            var cbk = shelf.LoadBrailleFile(Make(".edl"));
+            Assert.True(shelf.RunEdel(cbk, 1, Path.Combine(root, "stubs", "edel-editor"), dir));
+            Assert.Equal(new[] { "EDELB5,30,53", "1ADADAJAJ", "2AJAJBABA", "1ADADBAADBABAADBAADAD" }, cbk.GetEdelForEdlFile(1));
         }
     }
 }

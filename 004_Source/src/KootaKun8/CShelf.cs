@@ -367,7 +367,7 @@ namespace KootaKun8
         //読み込んだ本の行文字数が異なる時は失敗する。
         public bool LoadPlusBesFile(CBook cbk, string fname)
         {
-            if (fname.ToLower().EndsWith(".bes") || fname.ToLower().EndsWith(".bet")) return false; ;
+            if (!fname.ToLower().EndsWith(".bes") && !fname.ToLower().EndsWith(".bet")) return false; ;
             var bes = (new CWinBes(fname)).WinBes;
             if (bes == null) return false;
             int cells = bes.Cell();
@@ -679,8 +679,10 @@ namespace KootaKun8
             }
 
             if (list.Count() < 8) return false;
-            if (!cbk.SetFromCalvifenBook(list, false))
+            CBook plus = new CBook(cbk.Cell, cbk.Line, 1);
+            if (!plus.SetFromCalvifenBook(list, false) || plus.Cell != cbk.Cell || plus.Line != cbk.Line)
                 return false;
+            for (int pg = 1; pg <= plus.MaxPage(); pg++) { cbk.AddPage(); cbk.CopyPage(cbk.MaxPage(), plus.ClonePage(pg)); }
             cbk.FileName = fname;
             return true;
         }

@@ -73,7 +73,7 @@ namespace KootaKun8
 
 		public int cell(int cl)
 		{
-			string sCl = cl.ToString();
+			string sCl = cl.ToString("00");
 			for (int i = 0; i < 2; i++)
 			{
 				header[508 + i] = sCl[i];
@@ -84,7 +84,7 @@ namespace KootaKun8
 
 		public int line(int cl)
 		{
-			string sLine = cl.ToString();
+			string sLine = cl.ToString("00");
 			for (int i = 0; i < 2; i++)
 			{
 				this.header[510 + i] = sLine[i];

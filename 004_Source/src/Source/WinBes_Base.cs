@@ -316,6 +316,7 @@ namespace KootaKun8
 				}
 				if (byt == 0x0C)
 				{
+					if (BrlInPage.Count() < 1) BrlInPage.Add(new BesLine(new string(' ', this.Cell()), false));
 					BrlInPage.LastOrDefault().FF = true;
 					break;
 				}
