@@ -562,7 +562,7 @@ namespace RalveTor
             cpg1.SetLinesFromList(lsl);
             cpg1.ChangeWidthOfPaperWindow(0, Cell * 2);
             cpg1.PgMode = RalveTor.PageMode.Page_Normal_Double;
-            cpg1.RightPageReverse = cpg2.RightPageReverse;
+            cpg1.RightPageReverse = cpg2.PageReverse;
             return cpg1;
         }
         public CPage ClonePage(int pg)
@@ -1123,7 +1123,7 @@ namespace RalveTor
             var s = new string(lstr);
             CPage cpg = NthPage(pg + PlusPg);
             if (cpg == null) return -1;
-            if (bs[2] == 108/*l*/) PageReverse(pg, true);
+            if (bs[2] == 108/*l*/) PageReverse(pg + PlusPg, true);
             return cpg.SetInterLine(ln, s);
         }
         public List<byte> GetExtendedDotForGnbFile()

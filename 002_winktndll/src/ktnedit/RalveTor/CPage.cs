@@ -226,6 +226,7 @@ namespace RalveTor {
                 }
             }
             PageReverse = cpg.PageReverse;
+            RightPageReverse = cpg.RightPageReverse;
             return true;
         }
 
@@ -317,7 +318,7 @@ namespace RalveTor {
 		{
 			while (--no >= 0)
 			{
-				if (Line == MaxLine())
+				if (line == MaxLine())
 				{
 					break;
 				}
@@ -328,7 +329,7 @@ namespace RalveTor {
 
 		public int RemoveLinesOverLine(bool bt)
 		{
-			if (Line >= MaxLine())
+			if (line >= MaxLine())
 			{
 				return MaxLine();
 			}
@@ -337,13 +338,13 @@ namespace RalveTor {
 			{
 				if (md.m != CLineMode.LimeNormalLine)
 				{
-					if (Line < MaxLine())
+					if (line < MaxLine())
 					{
 						PLines.RemoveAt(md.i);
 					}
 				}
 			}
-			if (Line < MaxLine())
+			if (line < MaxLine())
 			{
 				MinusLine(30);
 			}
@@ -484,11 +485,11 @@ namespace RalveTor {
 			{
 				SetLineMode(m, (GetLineCR(m) ? GetLineMode(m) : CheckDotLine(s, GetExtendedDotsLine(m))));
 			}
-			while (TotalDotsLines() < (((Line == 24) ? 117 : 105) - 4))
+			while (TotalDotsLines() < (((line == 24) ? 117 : 105) - 4))
 			{
 				PlusLine(1);
 			}
-			while ((TotalDotsLines() > ((Line == 24) ? 117 : 105)) && (Line < MaxLine()))
+			while ((TotalDotsLines() > ((line == 24) ? 117 : 105)) && (line < MaxLine()))
 			{
 				MinusLine(1);
 			}
@@ -858,7 +859,7 @@ namespace RalveTor {
 			{
 				return false;
 			}
-			if (PLines[ln].ExistExtendedDots(Paper_Window.Left, cell))
+			if (PLines[ln].ExistBackFace(Paper_Window.Left, cell))
 			{
 				SetLineList(ln, GetBrlLineList(ln));
 			}
