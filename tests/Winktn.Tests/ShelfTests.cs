@@ -187,7 +187,8 @@ namespace Winktn.Tests
         {
             var f = Path.Combine(dir, "nine.nab");
             Assert.True(shelf.SaveBrailleFile(Book(9, "NINE"), f));
-            Assert.Equal((32, 9, "NINE"), (shelf.CellsOfBook(f), shelf.LoadBrailleFile(f).Line, shelf.LoadBrailleFile(f).GetBrlLine(1, 1).Trim()));
+            var back = shelf.LoadBrailleFile(f);
+            Assert.Equal((32, 9, "NINE"), (back.Cell, back.Line, back.GetBrlLine(1, 1).Trim()));
         }
 
         [Fact]
