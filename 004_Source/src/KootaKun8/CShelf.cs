@@ -680,7 +680,7 @@ namespace KootaKun8
 
             if (list.Count() < 8) return false;
             CBook plus = new CBook(cbk.Cell, cbk.Line, 1);
-            if (!plus.SetFromCalvifenBook(list, false) || plus.Cell != cbk.Cell || plus.Line != cbk.Line)
+            if (!plus.SetFromCalvifenBook(list, false))
                 return false;
             for (int pg = 1; pg <= plus.MaxPage(); pg++) { cbk.AddPage(); cbk.CopyPage(cbk.MaxPage(), plus.ClonePage(pg)); }
             cbk.FileName = fname;
