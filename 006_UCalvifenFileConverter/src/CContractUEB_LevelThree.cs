@@ -35,7 +35,7 @@ namespace UCalvifenTranslate
                 else if ((r = GetContract(ContractLevel.Two).Contract(s)).Item1 == UEBResult.Perfect)
                     rr.Add(r.Item2);
                 else
-                    rr.Add(cb.Contract(s).Item2);
+                    rr.Add(cb.Contract(r.Item2).Item2);
             }
 
             var x = new List<char>();

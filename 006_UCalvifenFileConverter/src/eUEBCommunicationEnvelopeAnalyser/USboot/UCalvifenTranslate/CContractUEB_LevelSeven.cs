@@ -32,7 +32,7 @@ namespace UCalvifenTranslate
                 }
                 else
                 {
-                    if (lvl.LastIndicateSignInString(before) == IndicateSign.LetterSign)
+                    if (lvl.LastIndicateSignInString(before) == IndicateSign.LetterLetter)
                     {
                         Bs_strings.Add(s);
                         continue;

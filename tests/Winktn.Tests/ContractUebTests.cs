@@ -1,0 +1,56 @@
+using UCalvifenTranslate;
+using Xunit;
+
+namespace Winktn.Tests
+{
+    public class ContractUebTests
+    {
+        [Theory]
+        [InlineData(ContractLevel.None, "THE", "THE")]
+        [InlineData(ContractLevel.One, "THE", "!")]
+        [InlineData(ContractLevel.Two, "ONE", "\"O")]
+        [InlineData(ContractLevel.Three, "STATION", "/A;N")]
+        [InlineData(ContractLevel.Four, "ACCORDING", "AC")]
+        [InlineData(ContractLevel.Five, "ALREADY", "ALR")]
+        [InlineData(ContractLevel.Six, "HIS", "8")]
+        [InlineData(ContractLevel.Seven, "BECOME", "2COME")]
+        public void ContractsEachLevel(ContractLevel level, string word, string expected)
+        {
+            Assert.Equal(expected, new CContractUEB().Contract(level, word));
+        }
+
+        [Theory]
+        [InlineData(ContractLevel.Six)]
+        [InlineData(ContractLevel.Seven)]
+        public void LetterSignKeepsWordUncontracted(ContractLevel level)
+        {
+            Assert.Equal(";HIS", new CContractUEB().Contract(level, ";HIS"));
+        }
+
+        [Fact]
+        public void LevelThreeKeepsStepTwoResult()
+        {
+            Assert.Equal("\"S\"T", new CContractUEB().Contract(ContractLevel.Three, "SOMETIME"));
+        }
+
+        [Theory]
+        [InlineData("SOME\"T", 2, "SOMETIME")]
+        [InlineData(",Y C D X4", 7, ",YOU CAN DO IT4")]
+        [InlineData("GRTGR&\"F", 4, "GREATGRANDFATHER")]
+        [InlineData("LADYFR", 4, "LADYFRIEND")]
+        [InlineData("LADIESFR", 4, "LADIESFRIEND")]
+        [InlineData("P]HES", 5, "PERHAPSES")]
+        [InlineData("YRF]", 5, "YOURSELFER")]
+        [InlineData("UNP]CV", 5, "UNPERCEIVE")]
+        public void ExpandsUebGradeTwo(string brl, int level, string expected)
+        {
+            Assert.Equal(expected, new CTranslateGradeIItoGradeIinUEB(false).GradeIIToIInUEB(brl, level));
+        }
+
+        [Fact]
+        public void ExpandsEbaeGradeTwo()
+        {
+            Assert.Equal(",THE CAT4", new string(new CTranslateGradeIItoGradeIinEBAE(false).GradeIIToGradeI(",! CAT4").ToArray()));
+        }
+    }
+}
