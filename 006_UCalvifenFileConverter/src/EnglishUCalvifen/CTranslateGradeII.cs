@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UCalvifenTranslate
 {
@@ -22,10 +21,30 @@ namespace UCalvifenTranslate
 
         internal override Tuple<string, List<char>, CTranslateToKanaParameters> TranslateToKana(Tuple<string, List<char>, CTranslateToKanaParameters> tupl)
         {
+            if (String.IsNullOrEmpty(tupl.Item1))
+            {
+                return tupl;
+            }
             var htpr = tupl.Item3.Clone();
-            tupl.Item2.AddRange(tupl.Item1 ?? string.Empty);
+            var es = tupl.Item1;
+            var ys = string.Empty;
+            var m = ForeignEBAeClose.Match(es + " ");
+            var at = m.Index + 1;
+            if (!m.Success)
+            {
+                m = ForeignLangClose.Match(es);
+                at = m.Index;
+            }
+            if (htpr.FromMode == TranslateMode.Japanese && m.Success)
+            {
+                ys = es.Substring(at + 1);
+                es = es.Substring(0, at);
+                htpr.ToMode = TranslateMode.Japanese;
+            }
+            es = new string(new List<char>(new CTranslateGradeIItoGradeIinEBAE(false).GradeIIToGradeI(es)).ToArray());
+            new CTranslateFullEnglish().TranslateToKana(Tuple.Create(es, tupl.Item2, htpr));
             htpr.CurrentMode = Myname();
-            return Tuple.Create(string.Empty, tupl.Item2, htpr);
+            return Tuple.Create(ys, tupl.Item2, htpr);
         }
     }
 }

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UCalvifenTranslate
 {
     internal class CTranslateGradeIIinUEB : CTranslateToKana_Base
     {
+        private CTranslateFullEnglishInUEB GradeI = new CTranslateFullEnglishInUEB();
+
         internal override bool IsMyName(TranslateMode tm)
         {
             if (tm != Myname())
@@ -22,10 +23,24 @@ namespace UCalvifenTranslate
 
         internal override Tuple<string, List<char>, CTranslateToKanaParameters> TranslateToKana(Tuple<string, List<char>, CTranslateToKanaParameters> tupl)
         {
+            if (String.IsNullOrEmpty(tupl.Item1))
+            {
+                return tupl;
+            }
             var htpr = tupl.Item3.Clone();
-            tupl.Item2.AddRange(tupl.Item1 ?? string.Empty);
+            var es = tupl.Item1;
+            var ys = string.Empty;
+            var m = ForeignLangClose.Match(es);
+            if (htpr.FromMode == TranslateMode.Japanese && m.Success)
+            {
+                ys = es.Substring(m.Index + 1);
+                es = es.Substring(0, m.Index);
+                htpr.ToMode = TranslateMode.Japanese;
+            }
+            es = new CTranslateGradeIItoGradeIinUEB(false).GradeIIToIInUEB(es, htpr.UEBLevel);
+            tupl.Item2.AddRange(GradeI.GradeIToText(es));
             htpr.CurrentMode = Myname();
-            return Tuple.Create(string.Empty, tupl.Item2, htpr);
+            return Tuple.Create(ys, tupl.Item2, htpr);
         }
     }
 }
