@@ -42,6 +42,7 @@ namespace Winktn.Tests
         [InlineData("P]HES", 5, "PERHAPSES")]
         [InlineData("YRF]", 5, "YOURSELFER")]
         [InlineData("UNP]CV", 5, "UNPERCEIVE")]
+        [InlineData("UNP]CVG", 5, "UNPERCEIVING")]
         public void ExpandsUebGradeTwo(string brl, int level, string expected)
         {
             Assert.Equal(expected, new CTranslateGradeIItoGradeIinUEB(false).GradeIIToIInUEB(brl, level));

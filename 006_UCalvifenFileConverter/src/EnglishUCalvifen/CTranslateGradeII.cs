@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UCalvifenTranslate
 {
@@ -41,7 +42,7 @@ namespace UCalvifenTranslate
                 es = es.Substring(0, at);
                 htpr.ToMode = TranslateMode.Japanese;
             }
-            es = new string(new List<char>(new CTranslateGradeIItoGradeIinEBAE(false).GradeIIToGradeI(es)).ToArray());
+            es = new string(new CTranslateGradeIItoGradeIinEBAE(false).GradeIIToGradeI(es).ToArray());
             new CTranslateFullEnglish().TranslateToKana(Tuple.Create(es, tupl.Item2, htpr));
             htpr.CurrentMode = Myname();
             return Tuple.Create(ys, tupl.Item2, htpr);

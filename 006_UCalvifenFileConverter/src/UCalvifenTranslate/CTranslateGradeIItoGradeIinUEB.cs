@@ -1065,7 +1065,7 @@ namespace UCalvifenTranslate
             {
                 return lc;
             }
-            foreach (var xc in Words_5_TopThreeWords.Select((s, i) => new { s, i }))
+            foreach (var xc in Words_5_TopThreeWords.Select((s, i) => new { s, i }).OrderByDescending(x => x.s.Length))
             {
                 if (lcw.Take(xc.s.Length).SequenceEqual(xc.s))
                 {
