@@ -363,7 +363,7 @@ namespace CWinktnEditdll
             int ptr = 0;
             crp.CurLn = crp.AutoPage;
             if (nl.Count() == 1) {
-                while ((ptr = srd.SearchWord(CCalvifenEditAction.SearchWordForwardInPage, cbk, crp.Clone(), nl.First())) > 0) {
+                while (nl.First() != SingleNoteSign && (ptr = srd.SearchWord(CCalvifenEditAction.SearchWordForwardInPage, cbk, crp.Clone(), nl.First())) > 0) {
                     var ln = ptr % 10000 / 100;
                     var cl = ptr % 10000 % 100 - crp.LM;
                     var ls = cbk.GetLineString(crp.CurPg, ln, crp.LM, crp.RM - crp.LM).ToList();

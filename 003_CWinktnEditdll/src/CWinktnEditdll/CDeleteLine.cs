@@ -18,6 +18,7 @@ namespace CWinktnEditdll
             new CDeleteLineToNoteWithoutLastInPage(),
             new CDeleteLineToNoteInBook(),
             new CDeleteLineToNoteInBook_LastspaceLinesInPage(),
+            new CDeleteLineToNoteInPageForBackspace(),
         };
 
         #endregion Fields

@@ -28,7 +28,8 @@ namespace CWinktnEditdll
             new CJumpInBook_SearchForwardInBook(), new CJumpInBook_SearchBackwardInBook(),
             new CJumpInBook_SearchReplaceWord(), new CJumpInBook_SearchReplaceWordInPage(),
             new CJumpInBook_SearchForwardInBookHowMany(),new CJumpInBook_SearchReplaceWordInBook(),
-            new CJumpInBook_SearchBackwardInBookHowMany(), new CJumpInBook_SearchReplaceWordBackwardInBook()
+            new CJumpInBook_SearchBackwardInBookHowMany(), new CJumpInBook_SearchReplaceWordBackwardInBook(),
+            new CJumpInBook_SearchReplaceWordBackwardInPage()
         };
         internal RalveTor.CPage ActionInJump(CCalvifenEditAction act, RalveTor.CBook cbk, RalveTor.CPage cpg, CCalvifenPram cpr,int jn=0)
         {

@@ -188,7 +188,7 @@ Version="1.0.1400" 2019/10/02
     {
         internal override bool IsMyName( CCalvifenEditAction act )
         {
-            if ( act != CCalvifenEditAction.SearchWordReplaceWordForwardInPage )
+            if ( act != CCalvifenEditAction.SearchWordReplaceWordBackwardInpage )
             {
                 return false;
             }

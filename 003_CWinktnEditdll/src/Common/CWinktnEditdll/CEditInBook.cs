@@ -14,7 +14,8 @@ namespace CWinktnEditdll
             new CEditInBook_GuideLine(),
             new CEditInBook_MoveWordsUpDown(),
             new CEditInBook_ChangeFormatEiken(),
-            new CEditInBook_ChangeFormatTeap()
+            new CEditInBook_ChangeFormatTeap(),
+            new CEditInBook_ChangeFormatZenvilia()
         };
 
         CEditInPageOnly EditPage = new CEditInPageOnly();

@@ -10,7 +10,7 @@ namespace CWinktnEditdll {
 
         internal abstract CPage ActionInExam(CBook cbk, CPage cpg, CCalvifenPram cpr, bool bsw = true);
         private Regex ProblemPageNumberRgx = new Regex(@"#[A-J]{1,3}\s*$");
-        protected Regex JpnToiRgx = new Regex(@"\s{2,}TB\-#[A-J]{1,3]\s\s\S");
+        protected Regex JpnToiRgx = new Regex(@"\s{2,}TB\-#[A-J]{1,3}\s\s\S");
         protected Regex PLItemRgx = new Regex(@";P\S{2,12}\s*$");
         protected Regex SymbolsFromTopRgx = new Regex(
             @"^\s{2,}(7{0,1}(#[A-J]{1,3}|;,{0,2}[A-Z]{1,5})4{0,1}7{0,1}|7\S4{0,1}7|\S4)\s{2,}");

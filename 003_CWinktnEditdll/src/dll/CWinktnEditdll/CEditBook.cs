@@ -675,6 +675,7 @@ namespace CWinktnEditdll
                                     case CCalvifenEditAction.ExtraFormat_PlusEndLine:
                                     case CCalvifenEditAction.ExtraFormat_SimpleProblems:
                                     case CCalvifenEditAction.ExtraFormat_Zenvilia:
+                                    case CCalvifenEditAction.ZenviliaReformat_Choices:
                                     case CCalvifenEditAction.PushLine:
                                     case CCalvifenEditAction.PopLineAfterInsertLine:
                                     case CCalvifenEditAction.WordsUpInPreviousLine:   // words up in previous line from next line

@@ -23,7 +23,6 @@ namespace CWinktnEditdll
                 return cpg;
             }
 
-            cpg.SetLineString(1, "ABCDE");
             cpg.EdelSetRightPositionOnPaper();
 
             return cpg;

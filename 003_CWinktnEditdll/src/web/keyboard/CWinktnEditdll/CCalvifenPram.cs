@@ -117,6 +117,7 @@ namespace CWinktnEditdll
     {
       ScreenPram.Copy( cp.ScreenPram );
       KindOfEdit = cp.KindOfEdit;
+      MaximumPage = cp.MaximumPage;
 
       PaperWindow = cp.PaperWindow;
       Cell = cp.Cell;
