@@ -339,8 +339,8 @@ namespace CWinktnEditdll
                     if (mt.Success) {
                         ls = new List<string>();
                         ls.Add(l);
-                        if (!d.ContainsKey(mt.Value)) {
-                            d.Add(mt.Value, ls);
+                        if (!d.ContainsKey(mt.Groups[1].Value.Trim())) {
+                            d.Add(mt.Groups[1].Value.Trim(), ls);
                         }
                     } else {
                         if (ls != null) {
