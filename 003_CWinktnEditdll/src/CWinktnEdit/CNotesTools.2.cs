@@ -339,8 +339,8 @@ namespace CWinktnEditdll
                     if (mt.Success) {
                         ls = new List<string>();
                         ls.Add(l);
-                        if (!d.ContainsKey(mt.Value)) {
-                            d.Add(mt.Value, ls);
+                        if (!d.ContainsKey(mt.Groups[1].Value.Trim())) {
+                            d.Add(mt.Groups[1].Value.Trim(), ls);
                         }
                     } else {
                         if (ls != null) {
@@ -363,7 +363,7 @@ namespace CWinktnEditdll
             int ptr = 0;
             crp.CurLn = crp.AutoPage;
             if (nl.Count() == 1) {
-                while ((ptr = srd.SearchWord(CCalvifenEditAction.SearchWordForwardInPage, cbk, crp.Clone(), nl.First())) > 0) {
+                while (nl.First() != SingleNoteSign && (ptr = srd.SearchWord(CCalvifenEditAction.SearchWordForwardInPage, cbk, crp.Clone(), nl.First())) > 0) {
                     var ln = ptr % 10000 / 100;
                     var cl = ptr % 10000 % 100 - crp.LM;
                     var ls = cbk.GetLineString(crp.CurPg, ln, crp.LM, crp.RM - crp.LM).ToList();
