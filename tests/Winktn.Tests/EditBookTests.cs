@@ -132,6 +132,7 @@ namespace Winktn.Tests
         [InlineData(A.DeleteLineToNoteInBook, 18, "1.3=L04", "1.17=L18", "1.18=P2A", "1.19=" + Note, "2.1=")]
         [InlineData(A.InsertLineToNoteInPage, 5, "1.3=", "1.6=L05", "1.18=", "1.19=" + Note, "1.21=N2", "2.1=P2A")]
         [InlineData(A.DeleteLineToNoteInPage, 18, "1.3=L04", "1.17=L18", "1.18=", "1.19=" + Note, "2.1=P2A")]
+        [InlineData(A.InsertLineInPageWithoutLastLine, 18, "1.3=", "1.19=L18", "1.20=" + Note, "1.21=N1", "2.1=P2A")]
         [InlineData(A.InsertLinesFromCursorToNextPage, 18, "1.2=L02", "1.3=", "1.19=" + Note, "2.1=L03", "2.16=L18", "2.17=P2A")]
         public void InsertsAndDeletesLinesAroundNotes(A act, int n, params string[] lines)
         {
@@ -153,16 +154,17 @@ namespace Winktn.Tests
         }
 
         [Theory]
-        [InlineData(PageMode.Page_Normal, "1.18=P2A", "2.1=")]
-        [InlineData(PageMode.Page_Table, "1.18=" + Note, "2.1=P2A")]
-        public void BookWideEditRunsOnlyOnNormalPages(PageMode mode, string line18, string nextPage)
+        [InlineData(PageMode.Page_Normal, A.DeleteLineToNoteInBook, 18, "1.3=L04", "1.18=P2A", "2.1=")]
+        [InlineData(PageMode.Page_Table, A.DeleteLineToNoteInBook, 18, "1.3=L04", "1.18=" + Note, "2.1=P2A")]
+        [InlineData(PageMode.Page_Table, A.InsertLineToNoteInBook, 5, "1.3=", "1.6=L05", "1.19=" + Note, "2.1=P2A")]
+        public void BookWideEditsRunOnlyOnNormalPages(PageMode mode, A act, int n, params string[] lines)
         {
-            var book = NotedBook(18);
+            var book = NotedBook(n);
             book.PageMode(1, mode);
             book.PageMode(2, mode);
             var e = Edit(book, ln: 3);
-            e.SetPosition(A.DeleteLineToNoteInBook, 0);
-            AssertSaved(e, "1.3=L04", line18, nextPage);
+            e.SetPosition(act, 0);
+            AssertSaved(e, lines);
         }
 
         [Fact]
