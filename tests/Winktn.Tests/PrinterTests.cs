@@ -1,0 +1,101 @@
+using System.Diagnostics;
+using System.Text;
+using CBrlPrinter;
+using RalveTor;
+using Xunit;
+
+namespace Winktn.Tests
+{
+    [CollectionDefinition("Printer", DisableParallelization = true)]
+    public class PrinterCollection { }
+
+    // Prints as 005 does into the stand-in printer (stubs/brlprinter.py) and checks the bytes it receives.
+    [Collection("Printer")]
+    public class PrinterTests : IDisposable
+    {
+        private static int lastPort = 9700 + Environment.ProcessId % 200 * 10;
+        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PrinterTests_" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose() => Directory.Delete(dir, true);
+
+        private static string Stub()
+        {
+            var d = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(d.FullName, "Winktn.sln"))) d = d.Parent;
+            return Path.Combine(d.FullName, "stubs", "brlprinter.py");
+        }
+
+        // A book of pages given as lines (line 0 first).
+        private static CBook Book(int cell, int line, params string[][] pages)
+        {
+            var bk = new CBook(cell, line, 1);
+            for (int p = 0; p < pages.Length; p++)
+            {
+                if (p > 0) bk.AddPage();
+                for (int l = 0; l < pages[p].Length; l++) bk.SetLineString(p + 1, l, pages[p][l]);
+            }
+            return bk;
+        }
+
+        // Runs the stand-in on COMn in the current directory while act prints; returns what the printer received.
+        private string Emboss(Action<int> act)
+        {
+            int port = Interlocked.Increment(ref lastPort);
+            var cwd = Directory.GetCurrentDirectory();
+            var outf = Path.Combine(dir, "out.bin");
+            var psi = new ProcessStartInfo("python3") { RedirectStandardOutput = true };
+            foreach (var a in new[] { Stub(), cwd, port.ToString(), outf, "20" }) psi.ArgumentList.Add(a);
+            using var stub = Process.Start(psi);
+            try
+            {
+                Assert.Equal("ready", stub.StandardOutput.ReadLine());
+                act(port);
+                long len = -1;
+                while (len != new FileInfo(outf).Length)
+                {
+                    len = new FileInfo(outf).Length;
+                    Thread.Sleep(150);
+                }
+                return Encoding.Latin1.GetString(File.ReadAllBytes(outf));
+            }
+            finally
+            {
+                stub.Kill();
+                stub.WaitForExit();
+                File.Delete(Path.Combine(cwd, "COM" + port));
+            }
+        }
+
+        private string Print(brlprinter model, CBook bk, Style_Print style, int spg = 1, int epg = 99, int copies = 1)
+        {
+            return Emboss(port =>
+            {
+                var pb = new CPrintBrlBook(model, port, 9600);
+                Assert.True(pb.SetCopy(bk, spg, epg, copies));
+                pb.SetPrintStyle(style);
+                Assert.True(pb.ReTry());
+                pb.Print();
+                pb.Exit();
+            });
+        }
+
+        [Theory]
+        [InlineData(brlprinter.esa721)]
+        [InlineData(brlprinter.esa300)]
+        [InlineData(brlprinter.esa300c)]
+        [InlineData(brlprinter.esa300x2)]
+        [InlineData(brlprinter.esa300x2a)]
+        [InlineData(brlprinter.esa919)]
+        [InlineData(brlprinter.esa2000l)]
+        [InlineData(brlprinter.ten100)]
+        public void EachModelEmbossesAPage(brlprinter model)
+        {
+            var got = Print(model, Book(32, 22, new[] { "  #A", ",HELLO", "", "WORLD" }), Style_Print.Style_OneSide);
+            Assert.Contains("\x1b\x1bN", got);
+            Assert.Contains(",HELLO\r\n", got);
+            Assert.Contains("WORLD\r\n", got);
+            Assert.EndsWith("\r\n\f", got);
+            Assert.Single(got, '\f');
+        }
+    }
+}
