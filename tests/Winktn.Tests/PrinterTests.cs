@@ -91,11 +91,42 @@ namespace Winktn.Tests
         public void EachModelEmbossesAPage(brlprinter model)
         {
             var got = Print(model, Book(32, 22, new[] { "  #A", ",HELLO", "", "WORLD" }), Style_Print.Style_OneSide);
-            Assert.Contains("\x1b\x1bN", got);
+            Assert.Contains("\u001b\u001bN", got);
             Assert.Contains(",HELLO\r\n", got);
             Assert.Contains("WORLD\r\n", got);
             Assert.EndsWith("\r\n\f", got);
             Assert.Single(got, '\f');
+        }
+
+        // Double-sided: the back page comes with the front one (on esa300x2a mirrored, marked with bit 7), the third page on a second sheet.
+        [Theory]
+        [InlineData(brlprinter.esa919, "=3=\r\n")]
+        [InlineData(brlprinter.esa300x2a, "\u00bd\u00b3\u00bd\r\n")]
+        public void DoubleSidedPrintsTheBackPage(brlprinter model, string back)
+        {
+            var got = Print(model, Book(32, 22, new[] { "", "FRONT" }, new[] { "", "=3=" }, new[] { "", "THIRD" }), Style_Print.Style_DoubleSided);
+            Assert.Contains(back, got);
+            Assert.Contains("THIRD\r\n", got);
+            Assert.Equal(2, got.Count(c => c == '\f'));
+        }
+
+        // Page commands that select a list maker: the page goes to that maker (and the page it takes along is printed).
+        [Theory]
+        [InlineData(brlprinter.esa300x2a, 22, ";<,>", "\u001b\u001bPF")]
+        [InlineData(brlprinter.esa300x2a, 22, ";<1>", "=3=\r\n")]
+        [InlineData(brlprinter.esa300x2a, 22, ";<2>", "\u00bd\u00b3\u00bd\r\n")]
+        [InlineData(brlprinter.esa300x2a, 22, ";<U>", "CCCCCCCCCCCCCCCCCCCCCCCCCCCCCCC")]
+        [InlineData(brlprinter.esa721, 22, ";<2>", "=3=\r\n")]
+        [InlineData(brlprinter.esa721, 22, ";<'>", "=3=\r\n")]
+        [InlineData(brlprinter.esa721, 18, ";<7>", "77777777777777777777777777777777\r\n")]
+        [InlineData(brlprinter.esa721, 18, ";<80>", "H333333333333333333333333333333J\r\n")]
+        [InlineData(brlprinter.esa300c, 18, ";<80>", "H333333333333333333333333333333J\r\n")]
+        [InlineData(brlprinter.esa300c, 18, ";<'>", "=3=\r\n")]
+        [InlineData(brlprinter.esa300, 22, ";<,>", "\u001b\u001bF07")]
+        public void PageCommandSelectsItsMaker(brlprinter model, int line, string cmd, string expected)
+        {
+            var got = Print(model, Book(32, line, new[] { cmd, "FIRST" }, new[] { "", "=3=" }), Style_Print.Style_OneSide);
+            Assert.Contains(expected, got);
         }
     }
 }

@@ -16,12 +16,12 @@ namespace CBrlPrinter
 
         #region <========= Printable Object  ========>
         private readonly CMakePrintList_Base[] Factory = {
-            new CMakePrintListEsa300c_Normal(),
             new CMakePrintListEsa300_NormalWithExtendedDots(),
             new CMakePrintListEsa721_OneCondense(),
             new CMakePrintListEsa721_TwoCondense(),
             new CMakePrintListEsa721_RightSide(),
-            new CMakePrintListEsa721_UnderSide()
+            new CMakePrintListEsa721_UnderSide(),
+            new CMakePrintListEsa300c_Normal()
         };
         #endregion
         // 印刷手続き GetPrintLines

@@ -19,6 +19,8 @@ namespace CBrlPrinter
         private readonly CMakePrintList_Base[] Factory = {
             new CMakePrintListEsa300c_PlusEndOfLine(),
             new CMakePrintListEsa300c_InsertSpaceLine(),
+            new CMakePrintListEsa300c_PlusFrameClosed(),
+            new CMakePrintListEsa300c_PlusOneLineOfNextPage(),
             new CMakePrintListEsa300c_NormalWithExtendedDots(),
             new CMakePrintListEsa300c_Single25(),
             new CMakePrintListEsa721_RightSide(),

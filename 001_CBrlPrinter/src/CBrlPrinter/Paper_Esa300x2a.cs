@@ -22,6 +22,11 @@ namespace CBrlPrinter
         #region <========= Printable Object  ========>
         private readonly CMakePrintList_Base[] PrintFactory = {
             new CMakePrintListEsa300x2A_NormalWithExtendedDots(),
+            new CMakePrintListEsa300x2A_DoubleSidedX(),
+            new CMakePrintListEsa300x2a_OneCondense(),
+            new CMakePrintListEsa300x2a_TwoCondense(),
+            new CMakePrintListEsa300x2A_TwoDouble(),
+            new CMakePrintListEsa300x2a_SpecialForms(),
         };
         #endregion
         public override List<PrintLine> GetPrintLines()

@@ -19,6 +19,10 @@ namespace CBrlPrinter
         private readonly CMakePrintList_Base[] Factory = {
             new CMakePrintListEsa721_PlusEndOfLine(),
             new CMakePrintListEsa721_InsertSpaceLine(),
+            new CMakePrintListEsa721_TwoDouble(),
+            new CMakePrintListEsa721_PlusOneLineOfNextPage(),
+            new CMakePrintListEsa721_PlusEndOfBookLine(),
+            new CMakePrintListEsa721_PlusFrameClosed(),
             new CMakePrintListEsa721_NormalWithExtended(),
             new CMakePrintListEsa721_RightSide(),
             new CMakePrintListEsa721_UnderSide(),
