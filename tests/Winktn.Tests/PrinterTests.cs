@@ -32,7 +32,7 @@ namespace Winktn.Tests
             for (int p = 0; p < pages.Length; p++)
             {
                 if (p > 0) bk.AddPage();
-                for (int l = 0; l < pages[p].Length; l++) bk.SetLineString(p + 1, l, pages[p][l]);
+                for (int l = 0; l < pages[p].Length; l++) if (pages[p][l] != null) bk.SetLineString(p + 1, l, pages[p][l]);
             }
             return bk;
         }
@@ -127,6 +127,57 @@ namespace Winktn.Tests
         {
             var got = Print(model, Book(32, line, new[] { cmd, "FIRST" }, new[] { "", "=3=" }), Style_Print.Style_OneSide);
             Assert.Contains(expected, got);
+        }
+
+        // Two pages condensed on one sheet (esa300 uses the esa721 maker): page 2 follows page 1, page 1 is not printed twice.
+        [Fact]
+        public void TwoCondensePrintsTheSecondPage()
+        {
+            var got = Print(brlprinter.esa300, Book(32, 22, new[] { ";<1>", "FIRST" }, new[] { "", "SECOND" }), Style_Print.Style_OneSide);
+            Assert.Contains("SECOND\r\n", got);
+            Assert.Single(got.Split("FIRST")[1..]);
+        }
+
+        // On esa300x2a two condensed pages fill 35 lines: the 35th is page 2's line 13, not its last line.
+        [Fact]
+        public void TwoCondenseOnEsa300x2aKeepsTheFirst35Lines()
+        {
+            var p2 = new string[22];
+            p2[13] = "KEEP";
+            p2[21] = "DROP";
+            var got = Print(brlprinter.esa300x2a, Book(32, 22, new[] { ";<1>", "FIRST" }, p2), Style_Print.Style_OneSide);
+            Assert.Contains("KEEP\r\n", got);
+            Assert.DoesNotContain("DROP", got);
+        }
+
+        // A blank page is sent as one line and a form feed.
+        [Theory]
+        [InlineData(brlprinter.esa300)]
+        [InlineData(brlprinter.esa300c)]
+        [InlineData(brlprinter.esa919)]
+        [InlineData(brlprinter.esa2000l)]
+        public void BlankPageGetsAFormFeed(brlprinter model)
+        {
+            Assert.Equal("\u001b\u001bN \r\n\f", Print(model, Book(32, 22, new[] { "" }), Style_Print.Style_OneSide));
+        }
+
+        // A page without a command prints as normal braille; ;<,> condenses it.
+        [Theory]
+        [InlineData(brlprinter.ten100, "", "\u001b\u001bF11,HELLO")]
+        [InlineData(brlprinter.ten100, ";<,>", "\u001b\u001bF07,HELLO")]
+        [InlineData(brlprinter.esa300x2a, "", "\u001b\u001bPH")]
+        public void PageWithoutCommandPrintsNormal(brlprinter model, string cmd, string expected)
+        {
+            Assert.Contains(expected, Print(model, Book(32, 22, new[] { cmd, ",HELLO" }), Style_Print.Style_OneSide));
+        }
+
+        // Coordinate forms other than ;<U> are not taken by the special-forms maker, which builds only that one.
+        [Theory]
+        [InlineData(";<X>")]
+        [InlineData(";<Y>")]
+        public void CoordinatesPageIsPrinted(string cmd)
+        {
+            Assert.EndsWith("\f", Print(brlprinter.esa300x2a, Book(32, 22, new[] { cmd, ",HELLO" }), Style_Print.Style_OneSide));
         }
     }
 }

@@ -183,7 +183,7 @@ namespace CBrlPrinter
         public int Println(string s, int cr, int lf, int ff = 0)
         {
             Println(s);
-            return PrintCrLf(cr, lf);
+            return PrintCrLf(cr, lf) + PrintFf(ff);
 
         }
         public int PrintCrLf(int cr, int lf)

@@ -42,7 +42,7 @@ namespace CBrlPrinter
 
                 for (int i = 1; i < cpg1.MaxLine(); i++)
                 {
-                    printLines.Add(new PrintLine { Line = GetBrlLineFromPage(cpg1, i), Width = 21 });
+                    printLines.Add(new PrintLine { Line = GetBrlLineFromPage(cpg2, i), Width = 21 });
 
                     if (printLines.Count() >= lmt) break;
                 }

@@ -90,7 +90,7 @@ namespace CBrlPrinter
                 return Tuple.Create<Type_Print, int, int, int, bool, bool>(Type_Print.None, 0, 0, 0, false, false);
             }
             bool extpagemode = false;
-            Type_Print Typ = Type_Print.OneCondense;
+            Type_Print Typ = Type_Print.Normal;
             int coffest = 0;
             int yoffest = 0;
             bool AX = true;

@@ -27,12 +27,6 @@ namespace CBrlPrinter
             Type_Print tp = GetTypeOfPrint(cpg).Item1;
             switch (tp)
             {
-                case Type_Print.Coordinates:
-                    rt = true;
-                    break;
-                case Type_Print.Coordinates_FirstQuadrant:
-                    rt = true;
-                    break;
                 case Type_Print.Coordinates_Free:
                     rt = true;
                     break;

@@ -67,7 +67,7 @@ namespace CBrlPrinter
             int l_count = ((int)cpg1_lines.Count());
             if (l_count > row_cnt) 
             {
-                cpg1_lines.RemoveRange((row_cnt -1), (l_count - row_cnt));           
+                cpg1_lines.RemoveRange(row_cnt, (l_count - row_cnt));           
             }
            // 印刷順で並び替える
             List<PrintLine> rtlines = new List<PrintLine>();
