@@ -179,5 +179,54 @@ namespace Winktn.Tests
         {
             Assert.EndsWith("\f", Print(brlprinter.esa300x2a, Book(32, 22, new[] { cmd, ",HELLO" }), Style_Print.Style_OneSide));
         }
+
+        // Pages 2 to 3 of a three-page book, two copies.
+        [Fact]
+        public void PageRangeAndCopies()
+        {
+            var got = Print(brlprinter.esa721, Book(32, 22, new[] { "", "ONE" }, new[] { "", "TWO" }, new[] { "", "THREE" }), Style_Print.Style_OneSide, 2, 3, 2);
+            Assert.Equal(new[] { "TWO", "THREE", "TWO", "THREE" }, System.Text.RegularExpressions.Regex.Matches(got, "ONE|TWO|THREE").Select(m => m.Value));
+            Assert.Equal(4, got.Count(c => c == '\f'));
+        }
+
+        // An Edel (figure) page: its points go out as graphics (esa721 stretches y), then the braille page and one form feed.
+        [Theory]
+        [InlineData(brlprinter.esa721, "!d!F")]
+        [InlineData(brlprinter.ten100, "!d!D")]
+        public void EdelPagePrintsGraphicPoints(brlprinter model, string point)
+        {
+            var bk = Book(32, 22, new[] { "", "FIGURE" });
+            var edel = new CEdel();
+            edel.AddLine("1ADADAJAJ");
+            edel.AddLine("2AJAJBABA");
+            bk.AddEdel(1, edel);
+            var got = Print(model, bk, Style_Print.Style_OneSide);
+            Assert.StartsWith("\u001b\u001bG\u001b\u001bD1", got);
+            Assert.Contains(point, got);
+            Assert.Contains("\r\u001b\u001bN", got);
+            Assert.Single(got, '\f');
+        }
+
+        // The print-style button steps through the styles the model has.
+        [Theory]
+        [InlineData(brlprinter.esa721, Style_Print.Style_OneSide, Style_Print.Style_RightSide)]
+        [InlineData(brlprinter.esa721, Style_Print.Style_RightSide, Style_Print.Style_UnderSide)]
+        [InlineData(brlprinter.esa721, Style_Print.Style_UnderSide, Style_Print.Style_OneSide)]
+        [InlineData(brlprinter.esa919, Style_Print.Style_OneSide, Style_Print.Style_DoubleSided)]
+        [InlineData(brlprinter.esa919, Style_Print.Style_DoubleSided, Style_Print.Style_OneSide)]
+        public void ChangePrintStyleSteps(brlprinter model, Style_Print from, Style_Print to)
+        {
+            var pb = new CPrintBrlBook(model, Interlocked.Increment(ref lastPort), 9600);
+            Assert.Equal(to, pb.SetPrintStyle(pb.ChangePrintStyle(from)));
+        }
+
+        // No printer on the port: not enabled, and ReTry fails.
+        [Fact]
+        public void PortThatCannotBeOpened()
+        {
+            var pb = new CPrintBrlBook(brlprinter.esa721, Interlocked.Increment(ref lastPort), 9600);
+            Assert.False(pb.Enable);
+            Assert.False(pb.ReTry());
+        }
     }
 }

@@ -30,14 +30,14 @@ namespace CBrlPrinter
             esc_sequence('N');
             if (esapr.IsSpacePage())
             {
-                Println(sptr, 1, 1, 1);
+                Println(sptr, 1, 1, 0);
                 PrintFf(1);
                 return 1;
             }
             if (esapr.Cell > 32 && !esapr.Edel)
             {
                 PrintGraphPaper(esapr.GetPrintPointsOfVerticalBrlLines());
-                Println(sptr, 1, 1, 1);
+                Println(sptr, 1, 1, 0);
                 PrintFf(1);
                 return 1;
             }
