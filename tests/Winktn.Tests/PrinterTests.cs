@@ -37,19 +37,24 @@ namespace Winktn.Tests
             return bk;
         }
 
-        // Runs the stand-in on COMn in the current directory while act prints; returns what the printer received.
-        private string Emboss(Action<int> act)
+        // Prints the book as 005 does, into the stand-in on COMn in the current directory; returns what the printer received.
+        private string Print(brlprinter model, CBook bk, Style_Print style, int spg = 1, int epg = 99, int copies = 1)
         {
             int port = Interlocked.Increment(ref lastPort);
             var cwd = Directory.GetCurrentDirectory();
             var outf = Path.Combine(dir, "out.bin");
             var psi = new ProcessStartInfo("python3") { RedirectStandardOutput = true };
-            foreach (var a in new[] { Stub(), cwd, port.ToString(), outf, "20" }) psi.ArgumentList.Add(a);
+            foreach (var a in new[] { Stub(), cwd, port.ToString(), outf, "10" }) psi.ArgumentList.Add(a);
             using var stub = Process.Start(psi);
             try
             {
                 Assert.Equal("ready", stub.StandardOutput.ReadLine());
-                act(port);
+                var pb = new CPrintBrlBook(model, port, 9600);
+                Assert.True(pb.SetCopy(bk, spg, epg, copies));
+                pb.SetPrintStyle(style);
+                Assert.True(pb.ReTry());
+                pb.Print();
+                pb.Exit();
                 long len = -1;
                 while (len != new FileInfo(outf).Length)
                 {
@@ -64,19 +69,6 @@ namespace Winktn.Tests
                 stub.WaitForExit();
                 File.Delete(Path.Combine(cwd, "COM" + port));
             }
-        }
-
-        private string Print(brlprinter model, CBook bk, Style_Print style, int spg = 1, int epg = 99, int copies = 1)
-        {
-            return Emboss(port =>
-            {
-                var pb = new CPrintBrlBook(model, port, 9600);
-                Assert.True(pb.SetCopy(bk, spg, epg, copies));
-                pb.SetPrintStyle(style);
-                Assert.True(pb.ReTry());
-                pb.Print();
-                pb.Exit();
-            });
         }
 
         [Theory]
