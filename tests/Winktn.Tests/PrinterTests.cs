@@ -13,7 +13,7 @@ namespace Winktn.Tests
     [Collection("Printer")]
     public class PrinterTests : IDisposable
     {
-        private static int lastPort = 9700 + Environment.ProcessId % 200 * 10;
+        private static int lastPort = 10000 + Environment.ProcessId % 1000 * 100;
         private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PrinterTests_" + Guid.NewGuid().ToString("N"))).FullName;
 
         public void Dispose() => Directory.Delete(dir, true);
