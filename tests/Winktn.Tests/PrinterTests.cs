@@ -1,0 +1,224 @@
+using System.Diagnostics;
+using System.Text;
+using CBrlPrinter;
+using RalveTor;
+using Xunit;
+
+namespace Winktn.Tests
+{
+    [CollectionDefinition("Printer", DisableParallelization = true)]
+    public class PrinterCollection { }
+
+    // Prints as 005 does into the stand-in printer (stubs/brlprinter.py) and checks the bytes it receives.
+    [Collection("Printer")]
+    public class PrinterTests : IDisposable
+    {
+        private static int lastPort = 10000 + Environment.ProcessId % 1000 * 100;
+        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PrinterTests_" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose() => Directory.Delete(dir, true);
+
+        private static string Stub()
+        {
+            var d = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(d.FullName, "Winktn.sln"))) d = d.Parent;
+            return Path.Combine(d.FullName, "stubs", "brlprinter.py");
+        }
+
+        // A book of pages given as lines (line 0 first).
+        private static CBook Book(int cell, int line, params string[][] pages)
+        {
+            var bk = new CBook(cell, line, 1);
+            for (int p = 0; p < pages.Length; p++)
+            {
+                if (p > 0) bk.AddPage();
+                for (int l = 0; l < pages[p].Length; l++) if (pages[p][l] != null) bk.SetLineString(p + 1, l, pages[p][l]);
+            }
+            return bk;
+        }
+
+        // Prints the book as 005 does, into the stand-in on COMn in the current directory; returns what the printer received.
+        private string Print(brlprinter model, CBook bk, Style_Print style, int spg = 1, int epg = 99, int copies = 1)
+        {
+            int port = Interlocked.Increment(ref lastPort);
+            var cwd = Directory.GetCurrentDirectory();
+            var outf = Path.Combine(dir, "out.bin");
+            var psi = new ProcessStartInfo("python3") { RedirectStandardOutput = true };
+            foreach (var a in new[] { Stub(), cwd, port.ToString(), outf, "10" }) psi.ArgumentList.Add(a);
+            using var stub = Process.Start(psi);
+            try
+            {
+                Assert.Equal("ready", stub.StandardOutput.ReadLine());
+                var pb = new CPrintBrlBook(model, port, 9600);
+                Assert.True(pb.SetCopy(bk, spg, epg, copies));
+                pb.SetPrintStyle(style);
+                Assert.True(pb.ReTry());
+                pb.Print();
+                pb.Exit();
+                long len = -1;
+                while (len != new FileInfo(outf).Length)
+                {
+                    len = new FileInfo(outf).Length;
+                    Thread.Sleep(150);
+                }
+                return Encoding.Latin1.GetString(File.ReadAllBytes(outf));
+            }
+            finally
+            {
+                stub.Kill();
+                stub.WaitForExit();
+                File.Delete(Path.Combine(cwd, "COM" + port));
+            }
+        }
+
+        [Theory]
+        [InlineData(brlprinter.esa721)]
+        [InlineData(brlprinter.esa300)]
+        [InlineData(brlprinter.esa300c)]
+        [InlineData(brlprinter.esa300x2)]
+        [InlineData(brlprinter.esa300x2a)]
+        [InlineData(brlprinter.esa919)]
+        [InlineData(brlprinter.esa2000l)]
+        [InlineData(brlprinter.ten100)]
+        public void EachModelEmbossesAPage(brlprinter model)
+        {
+            var got = Print(model, Book(32, 22, new[] { "  #A", ",HELLO", "", "WORLD" }), Style_Print.Style_OneSide);
+            Assert.Contains("\u001b\u001bN", got);
+            Assert.Contains(",HELLO\r\n", got);
+            Assert.Contains("WORLD\r\n", got);
+            Assert.EndsWith("\r\n\f", got);
+            Assert.Single(got, '\f');
+        }
+
+        // Double-sided: the back page comes with the front one (on esa300x2a mirrored, marked with bit 7), the third page on a second sheet.
+        [Theory]
+        [InlineData(brlprinter.esa919, "=3=\r\n")]
+        [InlineData(brlprinter.esa300x2a, "\u00bd\u00b3\u00bd\r\n")]
+        public void DoubleSidedPrintsTheBackPage(brlprinter model, string back)
+        {
+            var got = Print(model, Book(32, 22, new[] { "", "FRONT" }, new[] { "", "=3=" }, new[] { "", "THIRD" }), Style_Print.Style_DoubleSided);
+            Assert.Contains(back, got);
+            Assert.Contains("THIRD\r\n", got);
+            Assert.Equal(2, got.Count(c => c == '\f'));
+        }
+
+        // Page commands that select a list maker: the page goes to that maker (and the page it takes along is printed).
+        [Theory]
+        [InlineData(brlprinter.esa300x2a, 22, ";<,>", "\u001b\u001bPF")]
+        [InlineData(brlprinter.esa300x2a, 22, ";<1>", "=3=\r\n")]
+        [InlineData(brlprinter.esa300x2a, 22, ";<2>", "\u00bd\u00b3\u00bd\r\n")]
+        [InlineData(brlprinter.esa300x2a, 22, ";<U>", "CCCCCCCCCCCCCCCCCCCCCCCCCCCCCCC")]
+        [InlineData(brlprinter.esa721, 22, ";<2>", "=3=\r\n")]
+        [InlineData(brlprinter.esa721, 22, ";<'>", "=3=\r\n")]
+        [InlineData(brlprinter.esa721, 18, ";<7>", "77777777777777777777777777777777\r\n")]
+        [InlineData(brlprinter.esa721, 18, ";<80>", "H333333333333333333333333333333J\r\n")]
+        [InlineData(brlprinter.esa300c, 18, ";<80>", "H333333333333333333333333333333J\r\n")]
+        [InlineData(brlprinter.esa300c, 18, ";<'>", "=3=\r\n")]
+        [InlineData(brlprinter.esa300, 22, ";<,>", "\u001b\u001bF07")]
+        public void PageCommandSelectsItsMaker(brlprinter model, int line, string cmd, string expected)
+        {
+            var got = Print(model, Book(32, line, new[] { cmd, "FIRST" }, new[] { "", "=3=" }), Style_Print.Style_OneSide);
+            Assert.Contains(expected, got);
+        }
+
+        // Two pages condensed on one sheet (esa300 uses the esa721 maker): page 2 follows page 1, page 1 is not printed twice.
+        [Fact]
+        public void TwoCondensePrintsTheSecondPage()
+        {
+            var got = Print(brlprinter.esa300, Book(32, 22, new[] { ";<1>", "FIRST" }, new[] { "", "SECOND" }), Style_Print.Style_OneSide);
+            Assert.Contains("SECOND\r\n", got);
+            Assert.Single(got.Split("FIRST")[1..]);
+        }
+
+        // On esa300x2a two condensed pages fill 35 lines: the 35th is page 2's line 13, not its last line.
+        [Fact]
+        public void TwoCondenseOnEsa300x2aKeepsTheFirst35Lines()
+        {
+            var p2 = new string[22];
+            p2[13] = "KEEP";
+            p2[21] = "DROP";
+            var got = Print(brlprinter.esa300x2a, Book(32, 22, new[] { ";<1>", "FIRST" }, p2), Style_Print.Style_OneSide);
+            Assert.Contains("KEEP\r\n", got);
+            Assert.DoesNotContain("DROP", got);
+        }
+
+        // A blank page is sent as one line and a form feed.
+        [Theory]
+        [InlineData(brlprinter.esa300)]
+        [InlineData(brlprinter.esa300c)]
+        [InlineData(brlprinter.esa919)]
+        [InlineData(brlprinter.esa2000l)]
+        public void BlankPageGetsAFormFeed(brlprinter model)
+        {
+            Assert.Equal("\u001b\u001bN \r\n\f", Print(model, Book(32, 22, new[] { "" }), Style_Print.Style_OneSide));
+        }
+
+        // A page without a command prints as normal braille; ;<,> condenses it.
+        [Theory]
+        [InlineData(brlprinter.ten100, "", "\u001b\u001bF11,HELLO")]
+        [InlineData(brlprinter.ten100, ";<,>", "\u001b\u001bF07,HELLO")]
+        [InlineData(brlprinter.esa300x2a, "", "\u001b\u001bPH")]
+        public void PageWithoutCommandPrintsNormal(brlprinter model, string cmd, string expected)
+        {
+            Assert.Contains(expected, Print(model, Book(32, 22, new[] { cmd, ",HELLO" }), Style_Print.Style_OneSide));
+        }
+
+        // Coordinate forms other than ;<U> are not taken by the special-forms maker, which builds only that one.
+        [Theory]
+        [InlineData(";<X>")]
+        [InlineData(";<Y>")]
+        public void CoordinatesPageIsPrinted(string cmd)
+        {
+            Assert.EndsWith("\f", Print(brlprinter.esa300x2a, Book(32, 22, new[] { cmd, ",HELLO" }), Style_Print.Style_OneSide));
+        }
+
+        // Pages 2 to 3 of a three-page book, two copies.
+        [Fact]
+        public void PageRangeAndCopies()
+        {
+            var got = Print(brlprinter.esa721, Book(32, 22, new[] { "", "ONE" }, new[] { "", "TWO" }, new[] { "", "THREE" }), Style_Print.Style_OneSide, 2, 3, 2);
+            Assert.Equal(new[] { "TWO", "THREE", "TWO", "THREE" }, System.Text.RegularExpressions.Regex.Matches(got, "ONE|TWO|THREE").Select(m => m.Value));
+            Assert.Equal(4, got.Count(c => c == '\f'));
+        }
+
+        // An Edel (figure) page: its points go out as graphics (esa721 stretches y), then the braille page and one form feed.
+        [Theory]
+        [InlineData(brlprinter.esa721, "!d!F")]
+        [InlineData(brlprinter.ten100, "!d!D")]
+        public void EdelPagePrintsGraphicPoints(brlprinter model, string point)
+        {
+            var bk = Book(32, 22, new[] { "", "FIGURE" });
+            var edel = new CEdel();
+            edel.AddLine("1ADADAJAJ");
+            edel.AddLine("2AJAJBABA");
+            bk.AddEdel(1, edel);
+            var got = Print(model, bk, Style_Print.Style_OneSide);
+            Assert.StartsWith("\u001b\u001bG\u001b\u001bD1", got);
+            Assert.Contains(point, got);
+            Assert.Contains("\r\u001b\u001bN", got);
+            Assert.Single(got, '\f');
+        }
+
+        // The print-style button steps through the styles the model has.
+        [Theory]
+        [InlineData(brlprinter.esa721, Style_Print.Style_OneSide, Style_Print.Style_RightSide)]
+        [InlineData(brlprinter.esa721, Style_Print.Style_RightSide, Style_Print.Style_UnderSide)]
+        [InlineData(brlprinter.esa721, Style_Print.Style_UnderSide, Style_Print.Style_OneSide)]
+        [InlineData(brlprinter.esa919, Style_Print.Style_OneSide, Style_Print.Style_DoubleSided)]
+        [InlineData(brlprinter.esa919, Style_Print.Style_DoubleSided, Style_Print.Style_OneSide)]
+        public void ChangePrintStyleSteps(brlprinter model, Style_Print from, Style_Print to)
+        {
+            var pb = new CPrintBrlBook(model, Interlocked.Increment(ref lastPort), 9600);
+            Assert.Equal(to, pb.SetPrintStyle(pb.ChangePrintStyle(from)));
+        }
+
+        // No printer on the port: not enabled, and ReTry fails.
+        [Fact]
+        public void PortThatCannotBeOpened()
+        {
+            var pb = new CPrintBrlBook(brlprinter.esa721, Interlocked.Increment(ref lastPort), 9600);
+            Assert.False(pb.Enable);
+            Assert.False(pb.ReTry());
+        }
+    }
+}
