@@ -44,7 +44,7 @@ namespace Winktn.Tests
             var cwd = Directory.GetCurrentDirectory();
             var outf = Path.Combine(dir, "out.bin");
             var psi = new ProcessStartInfo("python3") { RedirectStandardOutput = true };
-            foreach (var a in new[] { Stub(), cwd, port.ToString(), outf, "10" }) psi.ArgumentList.Add(a);
+            foreach (var a in new[] { Stub(), cwd, port.ToString(), outf, "300" }) psi.ArgumentList.Add(a);
             using var stub = Process.Start(psi);
             try
             {
