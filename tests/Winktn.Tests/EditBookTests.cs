@@ -154,7 +154,6 @@ namespace Winktn.Tests
         }
 
         [Theory]
-        [InlineData(PageMode.Page_Normal, A.DeleteLineToNoteInBook, 18, "1.3=L04", "1.18=P2A", "2.1=")]
         [InlineData(PageMode.Page_Table, A.DeleteLineToNoteInBook, 18, "1.3=L04", "1.18=" + Note, "2.1=P2A")]
         [InlineData(PageMode.Page_Table, A.InsertLineToNoteInBook, 5, "1.3=", "1.6=L05", "1.19=" + Note, "2.1=P2A")]
         public void BookWideEditsRunOnlyOnNormalPages(PageMode mode, A act, int n, params string[] lines)

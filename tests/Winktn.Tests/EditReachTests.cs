@@ -88,14 +88,14 @@ namespace Winktn.Tests
         }
 
         [Fact]
-        public void MovingNotesBelowStopsWhenThePagesOnlyNoteHasTheSingleSign()
+        public async Task MovingNotesBelowStopsWhenThePagesOnlyNoteHasTheSingleSign()
         {
             var eb = new CEditBook(Book(new[] { "  ABC ;2 DEF", "", "3333333333 @N3 3333333333", ";2 NOTE" },
                                         new[] { "    7@N37", ";#A2 XYZ" }));
             eb.SetPosition(CCalvifenEditAction.NextPage, 1);
             MoveTo(eb, 2, 0);
             var run = Task.Run(() => eb.SetPosition(CCalvifenEditAction.MoveNotesToBelowPage, 0));
-            Assert.True(run.Wait(TimeSpan.FromSeconds(30)), "MoveNotesToBelowPage does not return");
+            Assert.True(await Task.WhenAny(run, Task.Delay(TimeSpan.FromSeconds(30))) == run, "MoveNotesToBelowPage does not return");
             Assert.Equal(";2 NOTE", eb.BookForSave.GetLineString(1, 4).TrimEnd());
         }
 

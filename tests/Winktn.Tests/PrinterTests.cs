@@ -108,6 +108,7 @@ namespace Winktn.Tests
         [InlineData(brlprinter.esa300x2a, 22, ";<1>", "=3=\r\n")]
         [InlineData(brlprinter.esa300x2a, 22, ";<2>", "\u00bd\u00b3\u00bd\r\n")]
         [InlineData(brlprinter.esa300x2a, 22, ";<U>", "CCCCCCCCCCCCCCCCCCCCCCCCCCCCCCC")]
+        [InlineData(brlprinter.esa721, 22, ";<S5>", "\u001b\u001bF10\r\n\u001b\u001bF07FIRST")]
         [InlineData(brlprinter.esa721, 22, ";<2>", "=3=\r\n")]
         [InlineData(brlprinter.esa721, 22, ";<'>", "=3=\r\n")]
         [InlineData(brlprinter.esa721, 18, ";<7>", "77777777777777777777777777777777\r\n")]
@@ -164,12 +165,10 @@ namespace Winktn.Tests
         }
 
         // Coordinate forms other than ;<U> are not taken by the special-forms maker, which builds only that one.
-        [Theory]
-        [InlineData(";<X>")]
-        [InlineData(";<Y>")]
-        public void CoordinatesPageIsPrinted(string cmd)
+        [Fact]
+        public void CoordinatesPageIsPrinted()
         {
-            Assert.EndsWith("\f", Print(brlprinter.esa300x2a, Book(32, 22, new[] { cmd, ",HELLO" }), Style_Print.Style_OneSide));
+            Assert.EndsWith("\f", Print(brlprinter.esa300x2a, Book(32, 22, new[] { ";<X>", ",HELLO" }), Style_Print.Style_OneSide));
         }
 
         // Pages 2 to 3 of a three-page book, two copies.

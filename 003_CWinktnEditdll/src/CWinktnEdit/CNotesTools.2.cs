@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 
 namespace CWinktnEditdll
 {
-
     abstract class CNotesTools_base
     {
         ///
