@@ -64,19 +64,20 @@ namespace Winktn.Tests
         }
 
         [Theory]
-        [InlineData(".nab", 10, 2, ",NAB TEST", " B^G")]
-        [InlineData(".bse", 10, 2, ",NAB TEST", null)]
-        [InlineData(".kml", 10, 1, ",KML TEST", " B^G")]
-        [InlineData(".bes", 10, 1, ",BES LINE", null)]
-        [InlineData(".bet", 10, 2, "DOS", null)]
-        [InlineData(".brl", 22, 1, ",BRL TEST", null)]
-        public void LoadBrailleFile_ReadsEachFormat(string ext, int lines, int pages, string line1, string dots)
+        [InlineData(".nab", 10, 2, ",NAB TEST", " B^G", null)]
+        [InlineData(".bse", 10, 2, ",NAB TEST", null, null)]
+        [InlineData(".kml", 10, 1, ",KML TEST", " B^G", " KM")]
+        [InlineData(".bes", 10, 1, ",BES LINE", null, null)]
+        [InlineData(".bet", 10, 2, "DOS", null, null)]
+        [InlineData(".brl", 22, 1, ",BRL TEST", null, null)]
+        public void LoadBrailleFile_ReadsEachFormat(string ext, int lines, int pages, string line1, string dots, string back)
         {
             var f = Make(ext);
             var cbk = shelf.LoadBrailleFile(f);
             Assert.Equal((32, lines, pages), (cbk.Cell, cbk.Line, cbk.Page));
             Assert.Equal(line1, cbk.GetBrlLine(1, 1).TrimEnd());
             Assert.Equal(dots, cbk.NthPage(1).GetExtendedDotsLine(1)?.TrimEnd());
+            Assert.Equal(back, cbk.NthPage(1).GetBackFaceLine(1)?.TrimEnd());
             Assert.Equal(f, cbk.FileName);
         }
 
@@ -99,14 +100,6 @@ namespace Winktn.Tests
             Assert.Equal("#A", cbk.GetBrlLine(1, 0).Trim());
             Assert.Equal((true, false, "END"), (cbk.LineCR(1, 1), cbk.LineCR(1, 3), cbk.GetBrlLine(1, 3).TrimEnd()));
             Assert.True(cbk.PageFF(1));
-        }
-
-        [Fact]
-        public void LoadBrailleFile_KmlReadsBackFace()
-        {
-            var cbk = shelf.LoadBrailleFile(Make(".kml"));
-            Assert.Equal(" KM", cbk.NthPage(1).GetBackFaceLine(1).TrimEnd());
-            Assert.True(cbk.LineCR(1, 1));
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace Winktn.Tests
 
         [Theory]
         [InlineData("日本語とUEB", "8,Y C D X0Q0\"\\", "You can do itてんじ")]
-        [InlineData("日本語とEBAE", "8,! CAT40Q0\"\\", "The cat.てんじ")]
+        [InlineData("日本語とEBAE", "8,! CAT40Q0\"\\ Q0 Q0\"\\", "The cat.てんじ　てん　てんじ")]
         [InlineData("日本語とドイツ語", "8.GUTEN .TAG0Q0\"\\", "Guten Tagてんじ")]
         public void ForeignPassageReturnsToKanaAtClosingSign(string setting, string line, string expected)
         {

@@ -682,7 +682,11 @@ namespace KootaKun8
             CBook plus = new CBook(cbk.Cell, cbk.Line, 1);
             if (!plus.SetFromCalvifenBook(list, false))
                 return false;
-            for (int pg = 1; pg <= plus.MaxPage(); pg++) { cbk.AddPage(); cbk.CopyPage(cbk.MaxPage(), plus.ClonePage(pg)); }
+            for (int pg = 1; pg <= plus.MaxPage(); pg++)
+            {
+                cbk.AddPage();
+                cbk.CopyPage(cbk.MaxPage(), plus.ClonePage(pg));
+            }
             cbk.FileName = fname;
             return true;
         }

@@ -29,12 +29,13 @@ namespace UCalvifenTranslate
             var htpr = tupl.Item3.Clone();
             var es = tupl.Item1;
             var ys = string.Empty;
-            var m = ForeignEBAeClose.Match(es + " ");
-            var at = m.Index + 1;
-            if (!m.Success)
+            var m = ForeignLangClose.Match(es);
+            var at = m.Index;
+            var e = ForeignEBAeClose.Match(es + " ");
+            if (e.Success && (!m.Success || e.Index + 1 < at))
             {
-                m = ForeignLangClose.Match(es);
-                at = m.Index;
+                m = e;
+                at = e.Index + 1;
             }
             if (htpr.FromMode == TranslateMode.Japanese && m.Success)
             {
