@@ -48,9 +48,15 @@ namespace UCalvifenTranslate
                 es = es.Substring(0, m.Index);
                 htpr.ToMode = TranslateMode.Japanese;
             }
-            tupl.Item2.AddRange(GradeIToText(es));
+            tupl.Item2.AddRange(GradeIToText(ToGradeI(es, htpr)));
             htpr.CurrentMode = Myname();
             return Tuple.Create(ys, tupl.Item2, htpr);
+        }
+
+        /// <summary>一級の点字はそのまま（二級は展開する）</summary>
+        protected virtual string ToGradeI(string es, CTranslateToKanaParameters tpr)
+        {
+            return es;
         }
 
         /// <summary>UEB一級の点字を英文にする</summary>
