@@ -81,14 +81,8 @@ namespace UCalvifenTranslate
             }
             var htpr = tupl.Item3.Clone();
             var es = tupl.Item1;
-            var ys = string.Empty;
             var m = ForeignLangClose.Match(es);
-            if (htpr.FromMode == TranslateMode.Japanese && m.Success)
-            {
-                ys = es.Substring(m.Index + 1);
-                es = es.Substring(0, m.Index);
-                htpr.ToMode = TranslateMode.Japanese;
-            }
+            var ys = HandBackToJapanese(ref es, m.Success ? m.Index : -1, htpr);
 
             List<char> cc = new List<char>();
             bool upper = false;

@@ -28,21 +28,14 @@ namespace UCalvifenTranslate
             }
             var htpr = tupl.Item3.Clone();
             var es = tupl.Item1;
-            var ys = string.Empty;
             var m = ForeignLangClose.Match(es);
-            var at = m.Index;
+            var at = m.Success ? m.Index : -1;
             var e = ForeignEBAeClose.Match(es + " ");
-            if (e.Success && (!m.Success || e.Index + 1 < at))
+            if (e.Success && (at < 0 || e.Index + 1 < at))
             {
-                m = e;
                 at = e.Index + 1;
             }
-            if (htpr.FromMode == TranslateMode.Japanese && m.Success)
-            {
-                ys = es.Substring(at + 1);
-                es = es.Substring(0, at);
-                htpr.ToMode = TranslateMode.Japanese;
-            }
+            var ys = HandBackToJapanese(ref es, at, htpr);
             es = new string(new CTranslateGradeIItoGradeIinEBAE(false).GradeIIToGradeI(es).ToArray());
             new CTranslateFullEnglish().TranslateToKana(Tuple.Create(es, tupl.Item2, htpr));
             htpr.CurrentMode = Myname();

@@ -56,6 +56,19 @@ namespace UCalvifenTranslate
         /// <summary>EBAE外国語止め</summary>
         protected Regex ForeignEBAeClose = new Regex(@"\S0[\s\-7]");
 
+        /// <summary>日本語の中の外国語を閉じ符号の位置 at で分け、残りの行を日本語に返す</summary>
+        protected string HandBackToJapanese(ref string es, int at, CTranslateToKanaParameters tpr)
+        {
+            if (tpr.FromMode != TranslateMode.Japanese || at < 0)
+            {
+                return string.Empty;
+            }
+            tpr.ToMode = TranslateMode.Japanese;
+            var ys = es.Substring(at + 1);
+            es = es.Substring(0, at);
+            return ys;
+        }
+
         /// <summary>拡張点字・記号</summary>
         protected string CharWithExtendedDots = "∥";
 
