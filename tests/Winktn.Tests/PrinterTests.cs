@@ -37,38 +37,71 @@ namespace Winktn.Tests
             return bk;
         }
 
-        // Prints the book as 005 does, into the stand-in on COMn in the current directory; returns what the printer received.
-        private string Print(brlprinter model, CBook bk, Style_Print style, int spg = 1, int epg = 99, int copies = 1)
+        // The book with a figure (Edel) sheet on page 1.
+        private static CBook Figure(CBook bk)
         {
-            int port = Interlocked.Increment(ref lastPort);
+            var edel = new CEdel();
+            edel.AddLine("1ADADAJAJ");
+            edel.AddLine("2AJAJBABA");
+            bk.AddEdel(1, edel);
+            return bk;
+        }
+
+        // Runs act with stand-in printers on COMn ports in the current directory; returns what each printer received.
+        private string[] WithPrinters(int count, Action<int[]> act)
+        {
+            var ports = Enumerable.Range(0, count).Select(_ => Interlocked.Increment(ref lastPort)).ToArray();
             var cwd = Directory.GetCurrentDirectory();
-            var outf = Path.Combine(dir, "out.bin");
-            var psi = new ProcessStartInfo("python3") { RedirectStandardOutput = true };
-            foreach (var a in new[] { Stub(), cwd, port.ToString(), outf, "300" }) psi.ArgumentList.Add(a);
-            using var stub = Process.Start(psi);
+            var outs = ports.Select(p => Path.Combine(dir, p + ".bin")).ToArray();
+            var stubs = new List<Process>();
             try
             {
-                Assert.Equal("ready", stub.StandardOutput.ReadLine());
-                var pb = new CPrintBrlBook(model, port, 9600);
-                Assert.True(pb.SetCopy(bk, spg, epg, copies));
-                pb.SetPrintStyle(style);
-                Assert.True(pb.ReTry());
-                pb.Print();
-                pb.Exit();
-                long len = -1;
-                while (len != new FileInfo(outf).Length)
+                for (int k = 0; k < count; k++)
                 {
-                    len = new FileInfo(outf).Length;
-                    Thread.Sleep(150);
+                    var psi = new ProcessStartInfo("python3") { RedirectStandardOutput = true };
+                    foreach (var a in new[] { Stub(), cwd, ports[k].ToString(), outs[k], "300" }) psi.ArgumentList.Add(a);
+                    stubs.Add(Process.Start(psi));
+                    Assert.Equal("ready", stubs[k].StandardOutput.ReadLine());
                 }
-                return Encoding.Latin1.GetString(File.ReadAllBytes(outf));
+                act(ports);
+                return outs.Select(outf =>
+                {
+                    long len = -1;
+                    while (len != new FileInfo(outf).Length)
+                    {
+                        len = new FileInfo(outf).Length;
+                        Thread.Sleep(150);
+                    }
+                    return Encoding.Latin1.GetString(File.ReadAllBytes(outf));
+                }).ToArray();
             }
             finally
             {
-                stub.Kill();
-                stub.WaitForExit();
-                File.Delete(Path.Combine(cwd, "COM" + port));
+                foreach (var stub in stubs)
+                {
+                    stub.Kill();
+                    stub.WaitForExit();
+                    stub.Dispose();
+                }
+                foreach (var port in ports) File.Delete(Path.Combine(cwd, "COM" + port));
             }
+        }
+
+        // Prints the book as 005 does (second: a figure printer to register), the first printer on the first port.
+        private static void Print(brlprinter model, int port, CBook bk, Style_Print style, int spg = 1, int epg = 99, int copies = 1, CPrintBrlBook second = null)
+        {
+            var pb = new CPrintBrlBook(model, port, 9600);
+            if (second != null) Assert.True(pb.SetPrintGraphicPage("721", second));
+            Assert.True(pb.SetCopy(bk, spg, epg, copies));
+            pb.SetPrintStyle(style);
+            Assert.True(pb.ReTry());
+            pb.Print();
+            pb.Exit();
+        }
+
+        private string Print(brlprinter model, CBook bk, Style_Print style, int spg = 1, int epg = 99, int copies = 1)
+        {
+            return WithPrinters(1, p => Print(model, p[0], bk, style, spg, epg, copies))[0];
         }
 
         [Theory]
@@ -131,6 +164,15 @@ namespace Winktn.Tests
             Assert.Single(got.Split("FIRST")[1..]);
         }
 
+        // ten100: a page that no list maker claims prints as plain lines, each page once.
+        [Fact]
+        public void Ten100UnclaimedPagePrintsPlain()
+        {
+            var got = Print(brlprinter.ten100, Book(32, 22, new[] { ";<3>", "FIRST" }, new[] { "", "SECOND" }, new[] { "", "THIRD" }), Style_Print.Style_OneSide);
+            Assert.Equal(new[] { "FIRST", "SECOND", "THIRD" }, System.Text.RegularExpressions.Regex.Matches(got, "FIRST|SECOND|THIRD").Select(m => m.Value));
+            Assert.Contains("\u001b\u001bF11FIRST", got);
+        }
+
         // On esa300x2a two condensed pages fill 35 lines: the 35th is page 2's line 13, not its last line.
         [Fact]
         public void TwoCondenseOnEsa300x2aKeepsTheFirst35Lines()
@@ -186,16 +228,34 @@ namespace Winktn.Tests
         [InlineData(brlprinter.ten100, "!d!D")]
         public void EdelPagePrintsGraphicPoints(brlprinter model, string point)
         {
-            var bk = Book(32, 22, new[] { "", "FIGURE" });
-            var edel = new CEdel();
-            edel.AddLine("1ADADAJAJ");
-            edel.AddLine("2AJAJBABA");
-            bk.AddEdel(1, edel);
-            var got = Print(model, bk, Style_Print.Style_OneSide);
+            var got = Print(model, Figure(Book(32, 22, new[] { "", "FIGURE" })), Style_Print.Style_OneSide);
             Assert.StartsWith("\u001b\u001bG\u001b\u001bD1", got);
             Assert.Contains(point, got);
             Assert.Contains("\r\u001b\u001bN", got);
             Assert.Single(got, '\f');
+        }
+
+        // ten100: the copies of a figure page are alike (its text drawn as points each time), and the book keeps its text.
+        [Fact]
+        public void Ten100FigurePageCopiesAlike()
+        {
+            var bk = Figure(Book(32, 22, new[] { "", "FIGURE", "TEXT" }));
+            var copies = Print(brlprinter.ten100, bk, Style_Print.Style_OneSide, copies: 2).Split('\f');
+            Assert.Equal(3, copies.Length);
+            Assert.Equal(copies[0], copies[1]);
+            Assert.Equal("TEXT", bk.NthPage(1).GetLineString(2).TrimEnd());
+        }
+
+        // A figure page goes to the registered figure printer (esa721), the text page to the first printer.
+        [Fact]
+        public void FigurePageGoesToTheRegisteredPrinter()
+        {
+            var bk = Figure(Book(32, 22, new[] { "", "FIGURE" }, new[] { "", "TEXT" }));
+            var got = WithPrinters(2, p => Print(brlprinter.esa300, p[0], bk, Style_Print.Style_OneSide, second: new CPrintBrlBook(brlprinter.esa721, p[1], 9600)));
+            Assert.DoesNotContain("\u001b\u001bG", got[0], StringComparison.Ordinal);
+            Assert.Contains("TEXT\r\n", got[0]);
+            Assert.StartsWith("\u001b\u001bG", got[1]);
+            Assert.DoesNotContain("TEXT", got[1]);
         }
 
         // The print-style button steps through the styles the model has.

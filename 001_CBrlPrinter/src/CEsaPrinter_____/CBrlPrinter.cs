@@ -321,7 +321,7 @@ namespace CBrlPrinter
                     }
                     #endregion
 
-                    EsaPaper.SetPrintPages(book.NthPage(i), book.NthPage(i + 1));
+                    EsaPaper.SetPrintPages(book.ClonePage(i), book.ClonePage(i + 1));
 
 
                     if (book.Edel(i, null))
@@ -474,7 +474,7 @@ namespace CBrlPrinter
                             break;
                     }
 
-                    EsaPaper.SetPrintPages(book.NthPage(StartPage), book.NthPage(StartPage + 1));
+                    EsaPaper.SetPrintPages(book.ClonePage(StartPage), book.ClonePage(StartPage + 1));
 
 
                     if (book.Edel(StartPage, null))

@@ -20,7 +20,7 @@ namespace CBrlPrinter
 
     public override List<PrintLine> GetPrintLines()
     {
-      return (Factory.FirstOrDefault(d => d.IsMyName(PrintStyle, cpg1)) ?? Factory.Last()).GetBrlLinesListForPrint(cpg1, cpg2, 21);
+      return (Factory.FirstOrDefault(d => d.IsMyName(PrintStyle, cpg1)) ?? Factory[1]).GetBrlLinesListForPrint(cpg1, cpg2, 21);
     }
 
     public override List<PrintEdelPoint> GetPrintPoints()
