@@ -42,8 +42,8 @@ namespace KootaKun8
 				List<string> lines = new List<string>();
 				for (int ln = 0; ln < edit.MaxPageLine(pg); ln++)
 				{
-					lines.Add(edit.GetLineStringForScreen(pg * 100 + ln));
-					Console.WriteLine(lines[ln] + "\t" + new string(trans.Translate(tpr, lines).ToArray()));
+					lines.Add(edit.EditPg.GetBrlLine(ln));
+					Console.WriteLine(edit.GetLineStringForScreen(pg * 100 + ln) + "\t" + new string(trans.Translate(tpr, lines).ToArray()));
 				}
 			}
 			if (args.Length > 1)

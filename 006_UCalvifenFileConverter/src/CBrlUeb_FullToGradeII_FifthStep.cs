@@ -11,7 +11,7 @@ namespace UCalvifenTranslate
 
         //Step.10
         string[] Words_5        = new string[] { "ACROSS" ,"ALMOST","ALREADY","ALWAYS","ALTHOUGH","ALTOGETHER","IMMEDIATE","NECESSARY","NEITHER","PERHAPS","MYSELF","YOURSELF","HIMSELF","HERSELF","ITSELF","ONESELF","THYSELF","OURSELVES","YOURSELVES","THEMSELVES"};
-        string[] Contra5        = new string[] { "ACR"    ,"ALM"   ,"ALR"    ,"ALW"   ,"ALT"     ,"AL?"       ,"IMM"       ,"NEC"      ,"NEI"     ,"P]H"    ,"MYF"   ,"YRF"    ,"HMF"    ,"H]F"    ,"XF"    ,"\"OF"    ,"?YF"    ,"\\RVS"    ,"YRVS"     ,"!MVS"  };
+        string[] Contra5        = new string[] { "ACR"    ,"ALM"   ,"ALR"    ,"ALW"   ,"AL?"     ,"ALT"       ,"IMM"       ,"NEC"      ,"NEI"     ,"P]H"    ,"MYF"   ,"YRF"    ,"HMF"    ,"H]F"    ,"XF"    ,"\"OF"    ,"?YF"    ,"\\RVS"    ,"YRVS"     ,"!MVS"  };
         string[] Words_5_Eing   = new string[] { "CONCEIVE","CONCEIVING","DECEIVE","DECEIVING","DECLARE","DECLARING","PERCEIVE","PERCEIVING","RECEIVE","RECEIVING","REJOICE","REJOICING","READACROSS","ABOVEBOARD","ABOVEGROUND","ABOVEMENTION","IMMEDIATE","NECESSARY","PERHAPS","YOURSELF"};
         string[] Contra5_Eing   = new string[] { "3CV"     ,"3CVG"      ,"DCV"    ,"DCVG"      ,"DCL"    ,"DCLG"      ,"P]CV"    ,"P]CVG"     ,"RCV"    ,"RCVG"      ,"RJC"    ,"RJCG"      ,"READACR"   ,"ABVBO>D"   ,"ABVGR.D"   ,"ABVM5;N"   ,"IMM"     ,"NEC"      ,"P]H"    ,"YRF"      };
 

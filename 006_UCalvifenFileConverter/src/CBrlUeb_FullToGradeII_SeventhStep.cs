@@ -16,7 +16,7 @@ namespace UCalvifenTranslate
         string[]  Contra7_Inner   = new string[] { "1"   ,"2", "3", "6", "7"};
 
         string[] Words_Unused = new string[] {
-            "BEST",
+            "BE/",
             "BEN",
             "BERAT",
             "DISH",
@@ -33,7 +33,7 @@ namespace UCalvifenTranslate
         };
 
         string[] Contra_Restricted = new string[] {
-            "B|EST",
+            "B|E/",
             "B|EN",
             "B|ERAT",
             "DI|SH",

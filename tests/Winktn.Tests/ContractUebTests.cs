@@ -27,6 +27,18 @@ namespace Winktn.Tests
             Assert.Equal(";HIS", new CContractUEB().Contract(level, ";HIS"));
         }
 
+        // ALTHOUGH and ALTOGETHER keep their own short forms, BEST spells out its BE at level 7; each expands back to the word.
+        [Theory]
+        [InlineData(ContractLevel.Five, 5, "ALTHOUGH", "AL?")]
+        [InlineData(ContractLevel.Five, 5, "ALTOGETHER", "ALT")]
+        [InlineData(ContractLevel.Seven, 7, "BEST", "BE/")]
+        public void ContractsAndExpandsBack(ContractLevel level, int n, string word, string expected)
+        {
+            var brl = new CContractUEB().Contract(level, word);
+            Assert.Equal(expected, brl);
+            Assert.Equal(word, new CTranslateGradeIItoGradeIinUEB(false).GradeIIToIInUEB(brl, n));
+        }
+
         [Fact]
         public void LevelThreeKeepsStepTwoResult()
         {

@@ -130,6 +130,7 @@ namespace Winktn.Tests
         [Theory]
         [InlineData(A.InsertLineToNoteInBook, 18, "1.3=", "1.4=L03", "1.18=L17", "1.19=" + Note, "2.1=L18", "2.2=P2A")]
         [InlineData(A.DeleteLineToNoteInBook, 18, "1.3=L04", "1.17=L18", "1.18=P2A", "1.19=" + Note, "2.1=")]
+        [InlineData(A.DeleteLineToNoteInBookStopToBottomSpaceline, 18, "1.3=L04", "1.17=L18", "1.18=P2A", "1.19=" + Note, "2.1=")]
         [InlineData(A.InsertLineToNoteInPage, 5, "1.3=", "1.6=L05", "1.18=", "1.19=" + Note, "1.21=N2", "2.1=P2A")]
         [InlineData(A.DeleteLineToNoteInPage, 18, "1.3=L04", "1.17=L18", "1.18=", "1.19=" + Note, "2.1=P2A")]
         [InlineData(A.InsertLineInPageWithoutLastLine, 18, "1.3=", "1.19=L18", "1.20=" + Note, "1.21=N1", "2.1=P2A")]
@@ -232,15 +233,17 @@ namespace Winktn.Tests
             AssertSaved(e, $"1.1=AB {page1} DOG", $"1.2={page1} XY", $"2.1=ZZ {page2}");
         }
 
-        [Fact]
-        public void UndoesAndRedoes()
+        [Theory]
+        [InlineData(A.ReviveHistoryOfHistory)]
+        [InlineData(A.ReviveEditContentBack)]
+        public void UndoesAndRedoes(A redo)
         {
             var e = Edit(Book(1, "1.1=AB"), cl: 2);
             e.EditLine("CD");
             e.SetPosition(A.ReviveEditHistory, 0);
             e.SetPosition(A.ReviveEditHistory, 0);
             Assert.Equal("AB", Line(e, 1, 1));
-            e.SetPosition(A.ReviveHistoryOfHistory, 0);
+            e.SetPosition(redo, 0);
             Assert.Equal("ABC", Line(e, 1, 1));
             Assert.Equal((1, 1, 3), Pos(e));
         }

@@ -37,6 +37,22 @@ namespace Winktn.Tests
             Directory.Delete(dir, true);
         }
 
+        // The kana reading comes from the cells alone, not from the extended-dot and back-face marks.
+        [Fact]
+        public void ReadingIgnoresExtendedDotsAndBackFace()
+        {
+            var inf = Path.Combine(Directory.CreateTempSubdirectory("kootakun").FullName, "in.kml");
+            static string Line(string cells, string extra = "") => "<line cr=on>\n<rightface>\n" + cells + "\n</rightface>\n" + extra + "</line>\n";
+            File.WriteAllText(inf, "<kootakun version=\"10\">\n<brlbook filename=\"x\" cells=\"32\" lines=\"10\">\n<page>\n" + Line("")
+                + Line("ABC KLM", "<extention>\n B^G\n</extention>\n") + Line("ABC", "<backface>\n B\n</backface>\n")
+                + string.Concat(Enumerable.Repeat(Line(""), 7)) + "</page>\n</brlbook>\n</kootakun>\n");
+
+            Assert.Equal(0, Run("CurrentLine 1\n", out var output, inf));
+
+            Assert.Equal(new[] { "あいう　なにぬ", "あいう" }, output.Skip(1).Take(2).Select(l => l.Split('|')[1]));
+            Directory.Delete(Path.GetDirectoryName(inf), true);
+        }
+
         [Fact]
         public void UnknownInputFileEndsWithOne()
         {

@@ -175,6 +175,17 @@ namespace Winktn.Tests
             Assert.Equal(dots, cbk.NthPage(3).GetExtendedDotsLine(1)?.TrimEnd());
         }
 
+        // Appending a .nab takes each page's figure sheets 1, 2 ... as loading it alone does.
+        [Fact]
+        public void LoadPlusBrailleFile_NabTakesEveryFigureSheet()
+        {
+            var cbk = shelf.LoadBrailleFile(Make(".nab", "first"));
+            Directory.CreateDirectory(Path.Combine(dir, "plus_Edel"));
+            foreach (var sheet in new[] { 1, 2 }) File.WriteAllText(Path.Combine(dir, "plus_Edel", $"plus_Edel001_{sheet}.edl"), "EDELB5,30,53\r\n1ADADAJAJ\r\n2AJAJBABA\r\n");
+            Assert.True(shelf.LoadPlusBrailleFile(cbk, Make(".nab", "plus")));
+            Assert.Equal(new[] { "EDELB5,30,53", "1ADADAJAJ", "2AJAJBABA" }, cbk.GetEdelForEdlFile(3, 2));
+        }
+
         [Fact]
         public void SaveBrailleFile_NabOfFewerThanTenLines()
         {

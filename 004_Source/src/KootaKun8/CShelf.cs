@@ -320,8 +320,8 @@ namespace KootaKun8
             if (!System.IO.Directory.Exists(cbk.GetEdelFolderName(fname))) return (true);
             for (int cnt = endpg + 1; cnt <= cbk.MaxPage(); cnt++)
             {
-                string s2 = cbk.EdelFileName(fname, cnt - endpg, 1);
-                if (s2 != null && System.IO.File.Exists(s2))
+                string s2;
+                for (int sht = 1; sht < 10 && (s2 = cbk.EdelFileName(fname, cnt - endpg, sht)) != null && System.IO.File.Exists(s2); sht++)
                 {
                     LoadEdelFile(cbk, cnt, s2);
                 }

@@ -484,6 +484,7 @@ namespace CWinktnEditdll
                             }
                             break;
                         case CCalvifenEditAction.ReviveHistoryOfHistory:     // 前の最後の編集を消去
+                        case CCalvifenEditAction.ReviveEditContentBack:
                             AlreadyEdit = true;
                             CRevivePop q;
                             q = ReviveScreen.HistoryOfHistory(EditPg, Param, book);
@@ -648,6 +649,7 @@ namespace CWinktnEditdll
                                     case CCalvifenEditAction.DeleteLineToNoteInPageWithoutLastLine:     // 2ページ用
                                     case CCalvifenEditAction.DeleteLineToNoteInPage:
                                     case CCalvifenEditAction.DeleteLineToNoteInBook:
+                                    case CCalvifenEditAction.DeleteLineToNoteInBookStopToBottomSpaceline:
                                     case CCalvifenEditAction.DeletePage:
                                     case CCalvifenEditAction.DeletePageOnAutoMode:
                                     case CCalvifenEditAction.SetGuideLineBackFaceOfCenterInPage:
@@ -705,7 +707,8 @@ namespace CWinktnEditdll
                                         if (act==CCalvifenEditAction.DeleteLineInPageWithoutLastLine
                                             || act == CCalvifenEditAction.DeleteLineToNoteInPage
                                             || act == CCalvifenEditAction.DeleteLineToNoteInPageWithoutLastLine  // 2ページ用
-                                            || act == CCalvifenEditAction.DeleteLineToNoteInBook)
+                                            || act == CCalvifenEditAction.DeleteLineToNoteInBook
+                                            || act == CCalvifenEditAction.DeleteLineToNoteInBookStopToBottomSpaceline)
                                         {
                                             EditPg = CalvifenEditInPageOnly.ActionInPage(CCalvifenEditAction.Calvifen_StackLinePush, EditPg, cpram, ktnno);
                                         }
@@ -781,6 +784,7 @@ namespace CWinktnEditdll
                                         }
                                         break;
                                     case CCalvifenEditAction.ReviveHistoryOfHistory:     // 前の編集を消去　同じキー（y）で一つ前に戻る
+                                    case CCalvifenEditAction.ReviveEditContentBack:
                                         AlreadyEdit = true;
                                         CRevivePop newpop = ReviveScreen.HistoryOfHistory(EditPg, Param, book);
                                         if (newpop != null)
