@@ -251,7 +251,7 @@ namespace KootaKun8
             if (!System.IO.Directory.Exists(cbknew.GetEdelFolderName())) return (cbknew);
             for (int cnt = 1; cnt <= cbknew.MaxPage(); cnt++)
             {
-                LoadEdelFile(cbknew, cnt);
+                LoadEdelFile(cbknew, cnt, cnt);
             }
             return cbknew;
         }
@@ -320,11 +320,7 @@ namespace KootaKun8
             if (!System.IO.Directory.Exists(cbk.GetEdelFolderName(fname))) return (true);
             for (int cnt = endpg + 1; cnt <= cbk.MaxPage(); cnt++)
             {
-                string s2;
-                for (int sht = 1; sht < 10 && (s2 = cbk.EdelFileName(fname, cnt - endpg, sht)) != null && System.IO.File.Exists(s2); sht++)
-                {
-                    LoadEdelFile(cbk, cnt, s2);
-                }
+                LoadEdelFile(cbk, cnt, cnt - endpg);
             }
             return (true);
         }
@@ -568,12 +564,12 @@ namespace KootaKun8
             return true;
         }
 
-        private bool LoadEdelFile(CBook cbk, int pg)
+        private bool LoadEdelFile(CBook cbk, int pg, int filepg)
         {
             int cnt = 0;
             while ((cnt += 1) < 10)
             {
-                string fname = cbk.EdelFileName(pg, cnt);
+                string fname = cbk.EdelFileName(filepg, cnt);
                 if (string.IsNullOrEmpty(fname) || !File.Exists(fname)) break;
                 LoadEdelFile(cbk, pg, fname);
             }
