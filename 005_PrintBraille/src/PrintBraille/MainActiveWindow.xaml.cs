@@ -1533,6 +1533,8 @@ namespace CPrinterBrailleU
 
             PrintBook?.Exit();
             PrintBook = new CPrintBrlBook(PrintPram.BrlDevice, PrintPram.BrlPort, PrintPram.BrlSpeed);
+            if (PrintPram.SecondPrinter) PrintBook.SetPrintGraphicPage("721", new CPrintBrlBook(PrintPram.SecondDevice, PrintPram.SecondPort, PrintPram.SecondSpeed));
+            if (PrintPram.ThirdPrinter) PrintBook.SetPrintGraphicPage("100", new CPrintBrlBook(PrintPram.ThirdDevice, PrintPram.ThirdPort, PrintPram.ThirdSpeed));
 
             SettingBtn.Content = "プリンタの設定";
 
