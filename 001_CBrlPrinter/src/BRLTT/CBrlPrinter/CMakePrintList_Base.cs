@@ -363,7 +363,7 @@ namespace CBrlPrinter
                 s = i.Line;
                 u = i.ULine;
             }
-            return m;
+            return Math.Max(m, c);
         }
 
         protected List<PrintLine> DeleteSpaceLine(List<PrintLine> pls, bool AfIns = false, bool inpos = false)
