@@ -195,17 +195,17 @@ namespace CBrlPrinter
             var lib = new List<PrintEdelPoint>();
             //Dot1
             var ldd1 = ls.Where( t => t.Dot % 2 == 1 ).OrderBy( l => l.Y );
-            foreach( var y in Enumerable.Range( ldd1.Min( l => l.Y ) , ldd1.Max( l => l.Y ) - ldd1.Min( m => m.Y ) + 1 ) )
+            foreach( var y in ldd1.Any() ? Enumerable.Range( ldd1.Min( l => l.Y ) , ldd1.Max( l => l.Y ) - ldd1.Min( m => m.Y ) + 1 ) : Enumerable.Empty<int>() )
             {
                 lib.AddRange( ldd1.Where( t => t.Y == y ).OrderBy( s => s.X ) );
             }
             //Dot
             var ldx = ls.Where( t => t.Dot % 2 == 0 ).OrderBy( l => l.Y );
-            foreach( var y in Enumerable.Range( ldx.Min( l => l.Y ) , ldx.Max( l => l.Y ) - ldx.Min( m => m.Y ) + 1 ) )
+            foreach( var y in ldx.Any() ? Enumerable.Range( ldx.Min( l => l.Y ) , ldx.Max( l => l.Y ) - ldx.Min( m => m.Y ) + 1 ) : Enumerable.Empty<int>() )
             {
                 lib.AddRange( ldx.Where( l => l.Y == y && l.Dot == 0 ).OrderBy( k => k.X ) );
             }
-            foreach( var y in Enumerable.Range( ldx.Min( l => l.Y ) , ldx.Max( l => l.Y ) - ldx.Min( m => m.Y ) + 1 ) )
+            foreach( var y in ldx.Any() ? Enumerable.Range( ldx.Min( l => l.Y ) , ldx.Max( l => l.Y ) - ldx.Min( m => m.Y ) + 1 ) : Enumerable.Empty<int>() )
             {
                 lib.AddRange( ldx.Where( l => l.Y == y && l.Dot == 2 ).OrderBy( k => k.X ) );
             }
@@ -216,13 +216,13 @@ namespace CBrlPrinter
             var lib = new List<PrintEdelPoint>();
             //Dot1
             var ldd1 = ls.Where( t => t.Dot % 2 == 1 ).OrderBy( l => l.Y );
-            foreach( var y in Enumerable.Range( ldd1.Min( l => l.Y ) , ldd1.Max( l => l.Y ) - ldd1.Min( m => m.Y ) + 1 ) )
+            foreach( var y in ldd1.Any() ? Enumerable.Range( ldd1.Min( l => l.Y ) , ldd1.Max( l => l.Y ) - ldd1.Min( m => m.Y ) + 1 ) : Enumerable.Empty<int>() )
             {
                 lib.AddRange( ldd1.Where( t => t.Y == y ).OrderBy( s => s.X ) );
             }
             //Dot
             var ldx = ls.Where( t => t.Dot % 2 == 0 ).OrderBy( l => l.Y );
-            foreach( var y in Enumerable.Range( ldx.Min( l => l.Y ) , ldx.Max( l => l.Y ) - ldx.Min( m => m.Y ) + 1 ) )
+            foreach( var y in ldx.Any() ? Enumerable.Range( ldx.Min( l => l.Y ) , ldx.Max( l => l.Y ) - ldx.Min( m => m.Y ) + 1 ) : Enumerable.Empty<int>() )
             {
                 lib.AddRange( ldx.Where( l => l.Y == y && l.Dot == 0 ).OrderBy( k => k.X ) );
                 lib.AddRange( ldx.Where( l => l.Y == y && l.Dot == 2 ).OrderBy( k => k.X ) );
