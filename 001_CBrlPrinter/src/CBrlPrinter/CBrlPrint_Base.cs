@@ -139,7 +139,7 @@ namespace CBrlPrinter
             if (p == -1)
             {
                 int c = 0;
-                if (cserial.BytesToRead <= 0)
+                if (!Enable || cserial.BytesToRead <= 0)
                     return Xon_Xoff();
                 if ((c = cserial.ReadByte()) <= 0)
                     return Xon_Xoff();
@@ -166,8 +166,8 @@ namespace CBrlPrinter
             {
                 cserial.Close();
                 Thread.Sleep(100);
-                cserial.Open();
-                return 0;
+                open();
+                return -1;
             }
             return n;
         }
@@ -177,8 +177,7 @@ namespace CBrlPrinter
                 return -1;
             if (string.IsNullOrEmpty(s))
                 return 0;
-            cserial.Write(s);
-            return s.Length;
+            return println(cserial.Encoding.GetBytes(s), s.Length);
         }
         public int Println(string s, int cr, int lf, int ff = 0)
         {
