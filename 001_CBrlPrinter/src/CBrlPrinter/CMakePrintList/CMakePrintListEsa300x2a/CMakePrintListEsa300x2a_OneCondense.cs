@@ -58,7 +58,7 @@ namespace CBrlPrinter
             }
 
             string s = new string(' ', cpg1.Cell);
-            int row_cnt = ((cpg1.Cell == 32) ? 35 : 39);
+            int row_cnt = ((cpg1.Cell <= 32) ? 35 : 39);
             while (cpg1_lines.Count() < row_cnt)
             {
                 cpg1_lines.Add(new PrintLine() { Line = s, ULine = s, Width = 21 });

@@ -58,7 +58,7 @@ namespace CBrlPrinter
             }
 
             string s = new string(' ', cpg1.Cell);
-            int row_cnt = ((cpg1.Cell == 32) ? 35 : 39);
+            int row_cnt = ((cpg1.Cell <= 32) ? 35 : 39);
             cpg1_lines.AddRange(base.GetBrlLinesListForPrint(cpg2, null, 21).Skip(1));
             while (cpg1_lines.Count() < row_cnt)
             {
