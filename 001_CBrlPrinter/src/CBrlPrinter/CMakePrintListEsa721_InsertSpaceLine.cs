@@ -52,7 +52,7 @@ namespace CBrlPrinter
             while (true)
             {
                 PrintLine last = printLines.Skip(i = i + 1).FirstOrDefault();
-                if (last == null) break;
+                if (last == null) return cpg1.PageReverse ? ExtendedReverse(printLines) : printLines;
 
                 if (last.Width >= 21) fIndex++;
                 if (fIndex == epc.StartPnt - 1) break;
