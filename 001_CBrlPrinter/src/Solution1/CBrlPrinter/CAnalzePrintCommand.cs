@@ -109,7 +109,7 @@ namespace CBrlPrinter
         case '1': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = stpnt, Count = endpnt, EndPnt = stpnt + endpnt - 1, LineStr = new string(' ', stpnt) + new string('1', endpnt) + new string(' ', Page.Cell - endpnt - stpnt) }); break;
         case '(': ExtendedLst.Add(new ExtendedBrlPrintCommand() 
                                   { Typ = ret, StartPnt = stpnt, Count = endpnt, EndPnt = stpnt + endpnt - 1, 
-                                    LineStr = new string(' ', stpnt) + "7\"\\,&3\"\\' "+"(VE<7" + new string(' ', Page.Cell - 15 - stpnt) }); break;
+                                    LineStr = new string(' ', Math.Min(stpnt, Page.Cell - 15)) + "7\"\\,&3\"\\' "+"(VE<7" + new string(' ', Math.Max(0, Page.Cell - 15 - stpnt)) }); break;
         default: ret = Type_Print.None; break;
       }
 
@@ -247,7 +247,7 @@ namespace CBrlPrinter
         {
           cellpnt = cellpnt * 10 + (chr3 - '0');
         }
-        if (cellpnt < 1 || cellpnt > Page.Cell) cellpnt = 1; else cellpnt--; 
+        if (cellpnt < 2 || cellpnt >= Page.Cell) cellpnt = 1; else cellpnt--; 
         readString = readString.Substring(0, readString.IndexOf('C'));
       }
 
