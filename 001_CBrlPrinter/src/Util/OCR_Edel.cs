@@ -96,7 +96,7 @@ namespace CBrlPrinter
             }
             if (!IsThreeBrlDotsLines(freelist))
             {
-                return Tuple.Create(-1, brls);
+                return Tuple.Create(freelist.First().First().Y, brls);
             }
             brls = ToBrlLine(freelist);
             if (!string.IsNullOrWhiteSpace(brls))
