@@ -162,6 +162,7 @@ namespace RalveTor {
 			// for Edel_Sheet
 			Edel_Sheet.Clear();
 			var i = 0;
+			var cur = cpg.Current_EdeL_Sheet;
 			if (cpg.Edel())
 			{
 				while (cpg.SetCurrentEdelSheet(++i))
@@ -178,7 +179,9 @@ namespace RalveTor {
 					}
 					Edel_Sheet.Add(edl);
 				}
+				cpg.Current_EdeL_Sheet = cur;
 			}
+			Current_EdeL_Sheet = cur;
 			PageReverse = cpg.PageReverse;
 			RightPageReverse = cpg.RightPageReverse;
 			return true;
@@ -208,6 +211,7 @@ namespace RalveTor {
             // for Edel_Sheet
             Edel_Sheet.Clear();
             var i = 0;
+            var cur = cpg.Current_EdeL_Sheet;
             if (cpg.Edel())
             {
                 while (cpg.SetCurrentEdelSheet(++i))
@@ -224,7 +228,9 @@ namespace RalveTor {
                     }
                     Edel_Sheet.Add(edl);
                 }
+                cpg.Current_EdeL_Sheet = cur;
             }
+            Current_EdeL_Sheet = cur;
             PageReverse = cpg.PageReverse;
             RightPageReverse = cpg.RightPageReverse;
             return true;
@@ -252,7 +258,7 @@ namespace RalveTor {
             for (int i = topln; i < this.MaxLine(); i++)
             {
                 var tline = this.GetLineString(i).TrimEnd(' ');
-                var ctline = cpg.GetLineString(i).TrimEnd(' ');
+                var ctline = cpg.GetLineString(i)?.TrimEnd(' ');
                 if (tline != ctline)
                 {
                     cflag = false;
@@ -273,6 +279,10 @@ namespace RalveTor {
                 return true;
             }
 
+            if (this.CurrentEdel == null || cpg.CurrentEdel == null)
+            {
+                return this.CurrentEdel == cpg.CurrentEdel;
+            }
             return this.CurrentEdel.EqualTo(cpg.CurrentEdel);
 		}
 
@@ -334,13 +344,14 @@ namespace RalveTor {
 				return MaxLine();
 			}
 			AutoSetLineModeInPage(bt);
+			var rm = 0;
 			foreach (var md in LineModeOfAllLines().Select((m, i) => new {m, i}))
 			{
 				if (md.m != CLineMode.LimeNormalLine)
 				{
 					if (line < MaxLine())
 					{
-						PLines.RemoveAt(md.i);
+						PLines.RemoveAt(md.i - rm++);
 					}
 				}
 			}
