@@ -440,13 +440,13 @@ namespace RalveTor
         }
         public List<List<EdelPoint>> SheetDataOnCanvas()
         {
-            int sxmin = this.EdelLine.Select(c => c.XMin).Min();
-            int symin = this.EdelLine.Select(c => c.YMin).Min();
+            int sxmin = this.EdelLine.Select(c => c.XMin).DefaultIfEmpty(0).Min();
+            int symin = this.EdelLine.Select(c => c.YMin).DefaultIfEmpty(0).Min();
             List<EdelPoint> first_curve = new List<EdelPoint>();
             first_curve.Add(
                 new EdelPoint(){
-                    x = this.EdelLine.Select(c => c.XMax).Max(),
-                    y = this.EdelLine.Select(c => c.YMax).Max()
+                    x = this.EdelLine.Select(c => c.XMax).DefaultIfEmpty(0).Max(),
+                    y = this.EdelLine.Select(c => c.YMax).DefaultIfEmpty(0).Max()
                 }
                 );
             first_curve.Add(new EdelPoint { x = sxmin, y = symin });
@@ -488,8 +488,8 @@ namespace RalveTor
         public List<string> GetEdelForEdlFile(string paper= "B5")
         {
             List<string> edlist = new List<string>();
-            int ymin = this.EdelLine.Select(s => s.YMin).Min();
-            int ymax = this.EdelLine.Select(s => s.YMax).Max();
+            int ymin = this.EdelLine.Select(s => s.YMin).DefaultIfEmpty(0).Min();
+            int ymax = this.EdelLine.Select(s => s.YMax).DefaultIfEmpty(0).Max();
             if (paper == "B5")
             {
                 edlist.Add("EDELB5," + ymin.ToString() + "," + ymax.ToString());
