@@ -318,7 +318,7 @@ namespace RalveTor {
             ba[j++] = (byte)((linesfromtop + 1) / 0x100);
             ba[j++] = pagereverse ? (byte)0x6c : (byte)0x20;
             byte b = 0;
-            for (int i = 0; i < m; i += 4) {
+            for (int i = 0; i + 4 <= m; i += 4) {
                 b = 0;
                 for (int k = 0; k < 4; k++) {
                     byte c = 0;
