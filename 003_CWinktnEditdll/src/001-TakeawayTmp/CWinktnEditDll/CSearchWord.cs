@@ -493,7 +493,7 @@ namespace CWinktnEditdll
             int jmax = cbk.MaxPage();
             while (kpr2.CurPg <= jmax)
             {
-                if ((p_word = csp.Search(cbk, kpr2, swd)) >= kpr2.LM) break;
+                if ((p_word = csp.Search(cbk, kpr2, Word)) >= kpr2.LM) break;
 
                 ++kpr2.CurPg;
                 kpr2.CurLn = kpr2.AutoPage;
@@ -523,7 +523,7 @@ namespace CWinktnEditdll
             int jmax = cbk.MaxPage();
             while (kpr2.CurPg <= jmax)
             {
-                if ((p_word = csp.Search(cbk, kpr2, swd)) > 0)
+                if ((p_word = csp.Search(cbk, kpr2, Word)) > 0)
                 {
                     n_word += p_word;
                     l_pg = kpr2.CurPg;
@@ -588,7 +588,7 @@ namespace CWinktnEditdll
                 kpr2.CurLn = cbk.NthPage(kpr2.CurPg).MaxLine() - 1;
                 kpr2.CurCl = kpr2.RM - 1;
 
-                if ((p_word = csp.Search(cbk, kpr2, swd)) >= kpr2.LM)
+                if ((p_word = csp.Search(cbk, kpr2, Word)) >= kpr2.LM)
                     break;
             }
 
@@ -614,7 +614,7 @@ namespace CWinktnEditdll
 
             while (kpr2.CurPg >= 1)
             {
-                if ((p_word = csp.Search(cbk, kpr2, swd)) > 0)
+                if ((p_word = csp.Search(cbk, kpr2, Word)) > 0)
                 {
                     n_word += p_word;
                     l_pg = kpr2.CurPg;
