@@ -294,8 +294,10 @@ namespace CWinktnEditdll
                 {
                     if (!String.IsNullOrWhiteSpace(strLine) && RgxABC_AfterEightSpaces.Match(strLine).Success)
                     {
-                        if (pw.CurLn != pw.AutoPage) InslinesToNextPg.InsertLine(cbk, pw, null);
+                        bool moved = pw.CurLn != pw.AutoPage;
+                        if (moved) InslinesToNextPg.InsertLine(cbk, pw, null);
                         MoveSmallProblem(cbk, pw, pw.CurPg);
+                        if (moved) break;
                     }
                 }
             }
