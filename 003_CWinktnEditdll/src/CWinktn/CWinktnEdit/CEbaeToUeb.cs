@@ -168,7 +168,7 @@ namespace CWinktnEditdll
         private Regex UnderLn = new Regex("(?:;-'|,-2)");
         private Regex SkipPage = new Regex("(?:\"9|;P{1,2}|;L|\\-|3|\"OB|\"\\]0\\s{0,1}|(?:^|\\s|8)[L4])#[A-J]{1}");
         private Regex RTms = new Regex("#[A-J]{1,2}3[A-J]{1,2}");
-        private Regex NumberPnt = new Regex("#[A-J{1,}+\\.[A-J]{1,}");
+        private Regex NumberPnt = new Regex("#[A-J]{1,}\\.[A-J]{1,}");
         private Regex TelNumber = new Regex("#[A-J]+-[A-J]+");
         private Regex Rdd = new Regex("[A-Z]4[\\$59\\]\\\\&A-Z]{1}");
         private Regex DollarSign = new Regex("(?:^|[\\s,8\\.])4#[A-J]{1,}");
