@@ -376,7 +376,7 @@ namespace CWinktnEditdll
                 int j = 0;
                 while (j < nl.Count()) {
                     var s = nl[j];
-                    if (s == ";" + cbk.NumberToNabccNumber(j + 1, 0) + "2") {
+                    if (s == NoteNumber(cbk, j + 1)) {
                         j++;
                         continue;
                     }
@@ -385,7 +385,7 @@ namespace CWinktnEditdll
                         var cl = ptr % 10000 % 100 - crp.LM;
                         var ls = cbk.GetLineString(crp.CurPg, ln, crp.LM, crp.RM - crp.LM).ToList();
                         var le = s.Length;
-                        var p = ";" + cbk.NumberToNabccNumber(j + 1, 0) + "2";
+                        var p = NoteNumber(cbk, j + 1);
                         ls.RemoveRange(cl, le);
                         ls.InsertRange(cl, p);
                         ls.AddRange(Enumerable.Repeat(' ', le - p.Length));
@@ -488,7 +488,7 @@ namespace CWinktnEditdll
     {
         internal override string MyName { get { return "auto"; } }
         override protected Regex RgxNoteSign { get { return new Regex(@"(?:;#[A-J]{1,3}2|[9\""]9#[A-J]{1,3})"); } }
-        override protected Regex RgxNoteSignForDictionary { get { return new Regex(@"^\s{0,2}(;#[A-J]{1,3}2\s{0,1}|;2\s{0,1}|""9#[A-J]{1,3}\s)\S"); } }
+        override protected Regex RgxNoteSignForDictionary { get { return new Regex(@"^\s{0,2}(;#[A-J]{1,3}2\s{0,1}|;2\s{0,1}|[""9]9#[A-J]{1,3}\s)\S"); } }
         override protected string HeadOfNote { get { return SingleNoteSign.FirstOrDefault() == (';') ? "" : " 8"; } }
         override protected string TailOfNote { get { return (SingleNoteSign.FirstOrDefault() == ';') ? " 33" : "0 33"; } }
         override protected string TopSpacesInLine { get { return @""; } }
@@ -519,7 +519,7 @@ namespace CWinktnEditdll
     {
         internal override string MyName { get { return "oldauto"; } }
         override protected Regex RgxNoteSign { get { return new Regex(@"(;#[A-J]{1,3}2|[9\""]9#[A-J]{1,3})"); } }
-        override protected Regex RgxNoteSignForDictionary { get { return new Regex(@"^\s{0,2}(?:;#[A-J]{1,3}2|;2||[""9]9#[A-J]{1,3})\s\S"); } }
+        override protected Regex RgxNoteSignForDictionary { get { return new Regex(@"^\s{0,2}(?:;#[A-J]{1,3}2|;2|[""9]9#[A-J]{1,3})\s\S"); } }
         override protected string TopSpacesInLine { get { return "  "; } }
         override protected string HeadOfNote { get { return SingleNoteSign.FirstOrDefault() == (';') ? " " : " 8"; } }
         override protected string TailOfNote { get { return (SingleNoteSign.FirstOrDefault() == ';') ? " 33" : "0 33"; } }
