@@ -498,7 +498,7 @@ namespace CWinktnEditdll
 		internal override bool SetGuideLine(CBook cbk, CCalvifenPram cprm, bool pgn = true, int wdsp = 5)
 		{
 			if (!SetCharForGuideLine(cbk, cprm, 'L', 5)) return false;
-			for (int i = ((cprm.CurLn < (5)) ? (5) : cprm.CurLn) / 5 * 5; i < cbk.NthPage(cprm.CurPg).MaxLine(); i += 5)
+			for (int i = (((cprm.CurLn < (5)) ? (5) : cprm.CurLn) + 4) / 5 * 5; i < cbk.NthPage(cprm.CurPg).MaxLine(); i += 5)
 			{
 				string s = NumberToNabccNumber(i);
 				cbk.SetLineString(cprm.CurPg, i, s, cprm.CurCl - 1, s.Length);
@@ -593,7 +593,7 @@ namespace CWinktnEditdll
 		internal override bool SetGuideLine(CBook cbk, CCalvifenPram cprm, bool pgn = true, int wdsp = 5)
 		{
 			if (!SetBackFaceLine(cbk, cprm, '_', 2)) return false;
-			for (int i = ((cprm.CurLn < (5)) ? (5) : cprm.CurLn) / 5 * 5; i < cbk.NthPage(cprm.CurPg).MaxLine(); i += 5)
+			for (int i = (((cprm.CurLn < (5)) ? (5) : cprm.CurLn) + 4) / 5 * 5; i < cbk.NthPage(cprm.CurPg).MaxLine(); i += 5)
 			{
 				string s = NumberToNabccNumber(i).Substring(1);
 				cbk.SetLineString(cprm.CurPg, i, s, cprm.CurCl - 2, s.Length);
