@@ -73,7 +73,10 @@ namespace CWinktnEditdll {
             if ( !fParStart) {
               if ( lin.Contains( "      ,U3T ;,A  ")) {
                 fParStart = true;
-                if ( cp.CurLn != cp.AutoPage) InslinesToNextPg.InsertLine( cbk, cp); // 問題が次頁へ分離
+                if ( cp.CurLn != cp.AutoPage) {
+                  InslinesToNextPg.InsertLine( cbk, cp); // 問題が次頁へ分離
+                  break;
+                }
               }
             } else {
               if ( lin.Contains( "      ,U3T ;,B  ")) {
