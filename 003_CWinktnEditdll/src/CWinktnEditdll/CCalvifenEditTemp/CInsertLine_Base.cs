@@ -123,7 +123,7 @@ namespace CWinktnEditdll
                 .Count() - 1;
 
             // うしろに spなし 除去可能の空行がない。
-            if (an <= cprm.CurLn && es == null) return true;
+            if (an < cprm.CurLn && es == null) return true;
 
             // 本文1行の取得
             sl.RemoveAt(nt - 1);
