@@ -234,7 +234,7 @@ namespace CWinktnEditdll
             /* 脚注を拾う */
             if (cprm.CurPg < 1 || cprm.CurPg > cbk.MaxPage()) { return false; }
             if (!cbk.NthPage(cprm.CurPg).ExistNoteLine())
-                return new CGuideLineOfItemsInPage().SetGuideLine(cbk, cprm, pgn, wdsp);
+                return new CGuideLineOfItemsAndNumberInPage().SetGuideLine(cbk, cprm, pgn, wdsp);
 
             if (!SetCharForGuideLine(cbk, cprm, 'L', 5)) { return false; }
 
@@ -291,7 +291,7 @@ namespace CWinktnEditdll
         /// <returns></returns>
         internal override bool SetGuideLine(CBook cbk, CCalvifenPram cprm, bool pgn = true, int wdsp = 5)
         {
-            var CGDL = new CGuideLineOfItemsAndNumberInPage();
+            var CGDL = new CGuideLineOfItemsAndNumberAndNotesInPage();
 
             var pgpage = cprm.CurPg - 1;
             cprm.IResult = cprm.CurPg * 100 + cprm.CurLn;
