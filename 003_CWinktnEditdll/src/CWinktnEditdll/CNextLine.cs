@@ -841,7 +841,7 @@ namespace CWinktnEditdll
                 {
                     return false;
                 }
-                if (Stops.StopAction(cbk.GetLineString(cpr.CurPg + 1, cpr.CurLn, cpr.LM, cpr.RM - cpr.LM), cpr.KindOfEditBook))
+                if (Stops.StopAction(cbk.GetLineString(cpr.CurPg + 1, cpr.AutoPage, cpr.LM, cpr.RM - cpr.LM), cpr.KindOfEditBook))
                 {
                     return false;
                 }
