@@ -36,7 +36,7 @@ namespace CWinktnEditdll
                 int c = b.Reverse().TakeWhile(d => (d == ' ')).Count();
                 u = ((Stops.PeriodForConnect(b.Trim(new char[] { ' ' }), cpr) == 1) ? " " : "  ") + u;
                 if (c < u.Length) { return cpg; }
-                cl.AddRange(b.Take(b.Length - c + 1));
+                cl.AddRange(b.Take(b.Length - c));
                 cl.AddRange(u);
             }
             while (cl.Count() < cpr.RM - cpr.LM) { cl.Add(' '); }
