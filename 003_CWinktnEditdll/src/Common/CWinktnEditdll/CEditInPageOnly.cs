@@ -143,7 +143,7 @@ namespace CWinktnEditdll
                 return cpg;
             }
 
-            List<char> c = cpg.GetLineList(cpr.CurLn, lftp, (rgtp + 1));
+            List<char> c = cpg.GetLineList(cpr.CurLn, lftp, (rgtp - lftp + 1));
             c.Insert(0, ' ');
             cpg.SetLineList(cpr.CurLn, c, lftp, (rgtp - lftp + 2));
             cpr.Result = true;
