@@ -356,7 +356,7 @@ namespace CWinktnEditdll
 								eipo= new CEditInPageOnly_IsSpaceCell() ;
 			CCalvifenPram			cpw	= cpr.Clone() ;
 			cpw.Result				= false ;
-			while ( IsIn( cpw.CurPg , cpw.CurLn , cpw.CurCl ) && cpw.CurLn >= cpw.AutoPage )
+			while ( IsIn( cpw.CurPg , cpw.CurLn , TopLine_Cell ) && cpw.CurLn >= cpw.AutoPage )
 			{
 				eipo.ActionInPage( cpg , cpw , 1 ) ;
 				if ( cpw.Result == false )
