@@ -507,6 +507,7 @@ namespace CWinktnEditdll {
         }
 
         internal override CPage ActionInExam(CBook cbk, CPage cpg, CCalvifenPram cpr, bool bsw = true) {
+            cpr.Result = false;
             cpg = new CEditInPageOnly().ActionInPage(CCalvifenEditAction.ClearLineFromCursorToEnd, cpg, cpr.Clone());
             if (cpr.CurLn < cpr.AutoPage) return cpg;
             var line = cpg.GetLineString(cpr.CurLn, cpr.LM, cpr.RM - cpr.LM);
