@@ -271,7 +271,7 @@ namespace CWinktnEditdll
             list.AddRange(str.Take(indent));
             list.AddRange(istr);
             cpg.SetLineList(cpr.CurLn, list, cpr.LM);
-            cpr.CurCl = indent;
+            cpr.CurCl = cpr.LM + indent;
             return cpg;
         }
         internal override CPage JumpInBook(CBook cbk, CPage cpg, CCalvifenPram cpr, Int32 jn = 0)
