@@ -286,8 +286,10 @@ namespace CWinktnEditdll
                 {
                     if (!string.IsNullOrWhiteSpace(s) && RgxABC_AfterEightSpaces.Match(s).Success)
                     {
-                        if (cp.CurLn != cp.AutoPage) { InslinesToNextPg.InsertLine(cbk, cp); }
+                        bool moved = cp.CurLn != cp.AutoPage;
+                        if (moved) { InslinesToNextPg.InsertLine(cbk, cp); }
                         MoveSmallProblem(cbk, cp, cp.CurPg);
+                        if (moved) { break; }
                     }
                 }
             }
