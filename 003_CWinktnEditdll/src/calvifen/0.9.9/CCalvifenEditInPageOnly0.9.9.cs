@@ -275,9 +275,11 @@ namespace CWinktnEditdll
 
             // カーソル位置に指定行数で文字挿入する
             CEditInPageOnly_InsertCharInLine _ic = new CEditInPageOnly_InsertCharInLine();
+            CCalvifenPram _icpr = cpr.Clone();
             while (--cxn >= 0)
             {
-                cpg = _ic.ActionInPage(cpg, cpr, 0);
+                _icpr.CurLn = cpr.CurLn + cxn;
+                cpg = _ic.ActionInPage(cpg, _icpr, 0);
             }
 
 
@@ -600,7 +602,8 @@ namespace CWinktnEditdll
 
             _ckpr = cpr.Clone();
             CEditInPageOnly_InsertCellVarticallyInPage _insCh = new CEditInPageOnly_InsertCellVarticallyInPage();
-            while (_ckpr.Result == true)
+            int _n = cpr.RM - cpr.CurCl;
+            while ((_ckpr.Result == true) && (_n-- > 0))
             {
                 _insCh.ActionInPage(cpg, _ckpr);
             }
