@@ -155,11 +155,11 @@ namespace CWinktnEditdll
             cpram = cpr;
             if (cpram == null)
             {
-                cpram = new CCalvifenPram(cbk.Cell, cbk.Line);
+                cpram = new CCalvifenPram(cbk?.Cell ?? 32, cbk?.Line ?? 22);
             }
 
-            cpram.Cell = cbk.Cell;
-            cpram.Line = cbk.Line;
+            cpram.Cell = cbk?.Cell ?? cpram.Cell;
+            cpram.Line = cbk?.Line ?? cpram.Line;
             if (cpram.KindOfEdit == CKTNKindOfEdit.CalvifenRegisterChar)
             {
                 MaximumEditPage = 3;
@@ -173,9 +173,9 @@ namespace CWinktnEditdll
             else
             {
                 book = new CBook(cpram.Cell, cpram.Line, false);
-                cpram.PaperWindow = cbk.PaperWindow;
-                book.AutoPage = cpr.AutoPage;
-                book.AutoPagePosition = cpr.AutoPagePosition;
+                cpram.PaperWindow = book.PaperWindow;
+                book.AutoPage = cpram.AutoPage;
+                book.AutoPagePosition = cpram.AutoPagePosition;
                 book.AddPage();
             }
             init();
@@ -1559,7 +1559,7 @@ namespace CWinktnEditdll
                 {
                     while (foundMatch.Success)
                     {
-                        if (foundCell >= foundMatch.Index)
+                        if (foundCell >= foundMatch.Index + cpram.LM)
                         {
                             foundMatch = foundMatch.NextMatch();
                             continue;
@@ -1585,7 +1585,7 @@ namespace CWinktnEditdll
             if (foundMatch.Success == true)
             {
                 cpram.CurLn = foundLine;
-                cpram.CurCl = foundMatch.Index;
+                cpram.CurCl = foundMatch.Index + cpram.LM;
                 return true;
             }
             CPage checkPage;
@@ -1609,7 +1609,7 @@ namespace CWinktnEditdll
             {
                 Get_EditPg(foundPage);
                 cpram.CurLn = foundLine;
-                cpram.CurCl = foundMatch.Index;
+                cpram.CurCl = foundMatch.Index + cpram.LM;
                 return true;
             }
 
