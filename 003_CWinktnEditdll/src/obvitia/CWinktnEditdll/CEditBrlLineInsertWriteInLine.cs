@@ -105,6 +105,8 @@ namespace CWinktnEditdll
                     .SimpleNextLine(cbk, cpg, cpr);
             }
 
+            if (cpr.CurLn == cpg.BottomLine(cpr.CurLn) - 1 && cpr.Scroll == false) return cpg;
+
             // カレントから行末までの文字列を切りぬく
             List<char> ols = cpg.GetLineList(cpr.CurLn, cpr.CurCl, cpr.RM - cpr.CurCl);
 
@@ -113,8 +115,6 @@ namespace CWinktnEditdll
             ils.AddRange(Enumerable.Repeat(' ', cpr.RM - cpr.CurCl));   // 切り取った部分に空白を詰める
             ils=cpg.SetLineList(cpr.CurLn, ils, cpr.CurCl, cpr.RM - cpr.CurCl);
 
-
-               if (cpr.CurLn == cpg.BottomLine(cpr.CurLn) - 1 && cpr.Scroll == false) return cpg;
 
             // 改行した後でなければ文字列を入れられない
             cpg = NLine.GetNLine(cpr.KindOfEditBook < CKindOfEditBook.Exam ? CKindOfEditBook.Plain : CKindOfEditBook.Exam)
