@@ -183,6 +183,7 @@ namespace KootaKun8
 
 			while (++i <= this.Page())
 			{
+				if (j + 2 > this.FileData.Length) break;
 				this.PagePositionData.Add(j);
 				j += BitConverter.ToUInt16(this.FileData, j);
 			}
@@ -295,6 +296,7 @@ namespace KootaKun8
 
 					default:
 						lbr = this.BesBrlLine(pStart + km);
+						if (lbr.Length == 0) break;
 						km += lbr.Length - 1;
 						byt = this.FileData.Skip(pStart + km + 1).FirstOrDefault();
 						if (byt == 0x0D)
