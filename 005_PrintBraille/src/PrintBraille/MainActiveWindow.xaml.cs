@@ -184,7 +184,7 @@ namespace CPrinterBrailleU
             if (FolderTimer != null) StopFolderTimer();
 
             FolderEvent = false;
-            FolderTimer = new Timer(o => LookAt(), null, 1000, 5000);
+            FolderTimer = new Timer(o => { if (!FolderEvent) lock (WatchingList) LookAt(); }, null, 1000, 5000);
 
             return true;
         }
@@ -412,6 +412,7 @@ namespace CPrinterBrailleU
 
 
                     // 新規の監視先
+                    lock (WatchingList)
                     if (AutoPrint)
                     {
                         // 現在の監視先を解除
@@ -505,7 +506,7 @@ namespace CPrinterBrailleU
 
             StopFolderTimer();
 
-            foreach (var w in WatchingList) w.StopWatching();
+            lock (WatchingList) foreach (var w in WatchingList) w.StopWatching();
 
             PrintBook?.Exit();
 
@@ -721,6 +722,7 @@ namespace CPrinterBrailleU
             {
                 PrintMessage(Path.GetFileName(File_Name) + " （" + File.GetLastWriteTime(File_Name).ToString("yy/MM/dd HH:mm:ss") + " に変更）を再読み込みしました。");
 
+                lock (WatchingList)
                 if (AutoPrint)
                 {
                     // 現在の監視先を解除
