@@ -158,16 +158,22 @@ namespace CPrinterBrailleU
 
         private void SpeedLst_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (SpeedLst.SelectedItem == null)
+                return;
             TxtSpeed.Text = SpeedLst.SelectedItem.ToString();
         }
 
         private void PortLst_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (PortLst.SelectedItem == null)
+                return;
             TxtPort.Text = PortLst.SelectedItem.ToString();
         }
 
         private void PrinterLst_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (PrinterLst.SelectedItem == null)
+                return;
             TxtPrinter.Text = PrinterLst.SelectedItem.ToString();
         }
     }
