@@ -769,6 +769,11 @@ namespace UCalvifenTranslate
                         {
                             brlm.AddRange(lst.Select(d => d));
                         }
+                        else
+                        {
+                            brlm.Add('"');
+                            brlm.Add(c);
+                        }
                         break;
                     case 56:
                         ct = 0;
@@ -800,12 +805,22 @@ namespace UCalvifenTranslate
                         {
                             brlm.AddRange(lst.Select(d => d));
                         }
+                        else
+                        {
+                            brlm.Add('.');
+                            brlm.Add(c);
+                        }
                         break;
                     case 45:
                         ct = 0;
                         if ((lst = ToGradeI_Dots45(c)) != null)
                         {
                             brlm.AddRange(lst.Select(d => d));
+                        }
+                        else
+                        {
+                            brlm.Add('^');
+                            brlm.Add(c);
                         }
                         break;
                     case 456:
@@ -821,6 +836,11 @@ namespace UCalvifenTranslate
                             if ((lst = ToGradeI_Dots456(c)) != null)
                             {
                                 brlm.AddRange(lst.Select(d => d));
+                            }
+                            else
+                            {
+                                brlm.Add('_');
+                                brlm.Add(c);
                             }
                         }
                         break;
