@@ -219,7 +219,7 @@ namespace UCalvifenTranslate
 				case '9':
 					if (mn <= 0 || ms.Skip(mn - 1).FirstOrDefault() == ' ')
 					{
-						flag = (cn == ' ') ? ChemicalFlag.Plus : ChemicalFlag.Minus;
+						flag = ChemicalFlag.Minus;
 						break;
 					}
 					flag = ChemicalFlag.OneChar;
@@ -227,7 +227,7 @@ namespace UCalvifenTranslate
 				case '5':
 					if (mn <= 0 || ms.Skip(mn - 1).FirstOrDefault() == ' ')
 					{
-						flag = (cn == ' ') ? ChemicalFlag.Ion : ChemicalFlag.Minus;
+						flag = ChemicalFlag.Plus;
 						break;
 					}
 					flag = ChemicalFlag.OneChar;
@@ -435,12 +435,12 @@ namespace UCalvifenTranslate
 					case '[':
 						if (cs.Skip(cn).Take(3).SequenceEqual("[3O"))
 						{
-							if (cs.Skip(cn += 3).FirstOrDefault() == 0)
+							if (cs.Skip(cn += 3).FirstOrDefault() != 0)
 								flag = false;
 						}
 						else if (cs.Skip(cn).Take(2).SequenceEqual("[3"))
 						{
-							if (cs.Skip(cn += 2).FirstOrDefault() == 0)
+							if (cs.Skip(cn += 2).FirstOrDefault() != 0)
 								flag = false;
 						}
 						else
@@ -652,6 +652,25 @@ namespace UCalvifenTranslate
 						cc.AddRange(CError);
 						cc.AddRange(String.Format("{0}", cs.Skip(i).FirstOrDefault()));
 						break;
+					case ChemicalFlag.Blank:
+						// 空欄
+						i++;
+						while (cs.Skip(++i).FirstOrDefault() == 'X')
+						{
+							cc.AddRange(Blank);
+						}
+						break;
+					case ChemicalFlag.BlankOne:
+						// 一文字空欄
+						i += 2;
+						cc.AddRange(BlankOne);
+						break;
+					case ChemicalFlag.OneBond:
+					case ChemicalFlag.TwoBond:
+					case ChemicalFlag.ThreeBond:
+						// 結合記号
+						cc.Add(ChemMoleculeChars.Skip(BrlMoleculeChars.IndexOf(cs.Skip(i).FirstOrDefault())).FirstOrDefault());
+						break;
 					default:
 						break;
 				}
@@ -762,7 +781,7 @@ namespace UCalvifenTranslate
 						break;
 					case ChemicalFlag.UnitGreek:
 						// ギリシャ文字
-						cc.AddRange(MthChar_LargeGreek.Skip(BrlChar_Greek.IndexOf(cs.Skip(++i).FirstOrDefault())).FirstOrDefault());
+						cc.AddRange(MthChar_SmallGreek.Skip(BrlChar_Greek.IndexOf(cs.Skip(++i).FirstOrDefault())).FirstOrDefault());
 						break;
 					case ChemicalFlag.Error:
 						cc.AddRange(CError);
