@@ -157,7 +157,7 @@ namespace UCalvifenTranslate
 
 
             var bf = false;
-            foreach (var i in X.Select((x, n) => new { x, n }))
+            foreach (var i in X.Select((x, n) => new { x, n }).OrderByDescending(a => a.x.Length))
             {
                 var sf = s.IndexOf(i.x);
 
