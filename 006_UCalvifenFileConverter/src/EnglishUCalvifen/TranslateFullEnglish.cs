@@ -279,6 +279,17 @@ namespace UCalvifenTranslate
                         cc.AddRange(Space);
                         break;
                     case EngFlag.Eng_QuoteOpen:
+                        if (es.Skip(n).FirstOrDefault() == ' ')
+                        {
+                            cc.AddRange(Space);
+                            while (n2 > 0)
+                            {
+                                cc.Add(es.Skip(++n).FirstOrDefault());
+                                cc.Add(es.Skip(++n).FirstOrDefault());
+                                n2 -= 2;
+                            }
+                            n++;
+                        }
                         cc.AddRange(EngQuoteOpen);
                         break;
                     case EngFlag.Eng_Note:
