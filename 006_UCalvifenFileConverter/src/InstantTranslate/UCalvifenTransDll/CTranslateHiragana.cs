@@ -797,7 +797,7 @@ namespace UCalvifenTranslate
                     break;
 
                 case '6':  // 感嘆符
-                    if (Brl_Stop.Contains(c1))
+                    if (c1 == ' ' || Brl_Stop.Contains(c1))
                     {
                         jf = JpnFlag.JpnFlag_ExclaimationMark;
                     }
