@@ -155,6 +155,11 @@ namespace UCalvifenTranslate
         /// <returns>文字リスト</returns>
         public List<char> TranslateAuto(CTranslateToKanaParameters tpr, List<string> lst)
         {
+            if (GetSubject == null)
+            {
+                GetSubject = GetSubjectAuto;
+                GetSubject.SetPage(CurrentPage, CurrentEditPage);
+            }
             tpr = (GetSubject.GetTranslateMode(lst, tpr)).Item2;
 
             return Translate(tpr, lst.LastOrDefault());
