@@ -449,7 +449,7 @@ namespace UCalvifenTranslate
                         braOut.AddRange(RightArrow);
                         break;
                     case MathFlags.LeftArrow:
-                        mn++;
+                        while (ms.Skip(mn + 1).FirstOrDefault() == '3') mn++;
                         braOut.AddRange(LeftArrow);
                         break;
                     case MathFlags.SigmaSubCont:
