@@ -266,9 +266,9 @@ namespace UCalvifenTranslate
                             {
                                 if (fl != 's' && fl != '\0')
                                 {
-                                    var ho = cl.LastIndexOf(' ');
-                                    ho = ho < 0 ? 0 : ho + 1;
-                                    if (!IsUEBUnderString(new string(cl.Skip(ho).ToArray())))
+                                    var ho = sl.LastIndexOf(' ');
+                                    ho = ho < 0 ? 1 : ho + 1;
+                                    if (!IsUEBUnderString(new string(sl.Skip(ho).ToArray())))
                                     {
                                         cl.AddRange(sm.Skip(1).TakeWhile(d => d == ','));
                                         cl.AddRange(Detract(sm.Skip(1).SkipWhile(d => d == ',').ToList(), contraction_mode));
