@@ -64,6 +64,7 @@ namespace UCalvifenTranslate
                     }
                     if (t.Item1 == UEBResult.Perfect)
                     {
+                        Bs_strings.Add(t.Item2);
                         continue;
                     }
                     t = GetContract(ContractLevel.Five).Contract(t.Item2);
