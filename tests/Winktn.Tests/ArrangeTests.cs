@@ -96,5 +96,24 @@ namespace Winktn.Tests
             Assert.Contains(" @N3 ", bk.GetLineString(1, 2));
             Assert.Equal(";2 XYZ", bk.GetLineString(1, 3).TrimEnd());
         }
+
+        [Fact]
+        public void UebOneLineTurnsEveryDecimalPoint()
+        {
+            var eb = new CEditBook(Book(new[] { "  #B AND #C.E" }));
+            MoveTo(eb, 1, 0);
+            eb.SetPosition(CCalvifenEditAction.ToUebOneLine, 0);
+            Assert.Equal("  #B & #C4E", Line(eb, 1, 1));
+        }
+        // A label already at the top of a page does not end the scan of that page.
+        [Fact]
+        public void QualeliaPutsEachListeningLabelAtTheTopOfItsOwnPage()
+        {
+            var eb = new CEditBook(Book(new[] { "ABC", "        ;,A4", "  X", "        ;,B4", "  Y", "        ;,C4", "  Z" }));
+            eb.SetPosition(CCalvifenEditAction.QUALELIAReformat_MovingProblem, 0);
+            var bk = eb.BookForSave;
+            Assert.Equal(new[] { "        ;,A4", "        ;,B4", "        ;,C4" }, Enumerable.Range(2, 3).Select(p => bk.GetLineString(p, 1).TrimEnd()));
+            Assert.Equal("  Z", bk.GetLineString(4, 2).TrimEnd());
+        }
     }
 }

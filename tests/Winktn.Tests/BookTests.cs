@@ -178,5 +178,34 @@ namespace Winktn.Tests
             Assert.Equal(expected, cbk.GetUnicodeLine(1, 1, convex).Trim());
             Assert.Null(cbk.GetUnicodeLine(2, 1));
         }
+
+        [Fact]
+        public void PageCopiesKeepTheFigureSheetCompareAndDropTheRightLines()
+        {
+            var cbk = new CBook(32, 22, 1);
+            foreach (var l in new[] { "1ADADAJAJ", "2AJAJBABA" })
+            {
+                var edl = new CEdel();
+                edl.AddLine(l);
+                cbk.AddEdel(1, edl);
+            }
+            cbk.NthPage(1).SetCurrentEdelSheet(1);
+            var copy = cbk.Clone();
+            Assert.Equal((1, 1), (cbk.NthPage(1).CurrentEdelSheet, copy.NthPage(1).CurrentEdelSheet));
+            Assert.Empty(copy.NotEqualBook(cbk));
+            Assert.Empty(cbk.CloneOnPaperWindow(cbk.PaperWindow).NotEqualBook(cbk));
+            cbk.NthPage(1).PlusLine(2);
+            Assert.Equal(new List<int> { 1 }, cbk.NotEqualBook(copy));
+
+            var pg = new CBook(32, 22, 1).NthPage(1);
+            pg.SetLineString(1, "33333333");
+            pg.SetLineString(2, "33333333");
+            pg.SetLineString(3, "TEXT");
+            pg.PlusLine(2);
+            pg.SetLineMode(1, CLineMode.LineMiddleOneDotLine);
+            pg.SetLineMode(2, CLineMode.LineMiddleOneDotLine);
+            Assert.Equal(22, pg.RemoveLinesOverLine(false));
+            Assert.Equal("TEXT", pg.GetLineString(1).Trim());
+        }
     }
 }

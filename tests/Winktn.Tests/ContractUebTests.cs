@@ -65,5 +65,15 @@ namespace Winktn.Tests
         {
             Assert.Equal(",THE CAT4", new string(new CTranslateGradeIItoGradeIinEBAE(false).GradeIIToGradeI(",! CAT4").ToArray()));
         }
+
+        // AFTERNOON wins over AFTER; a prefix cell before a letter outside its contraction table is kept, not dropped.
+        [Fact]
+        public void ContractsAndExpandsWithoutLosingCells()
+        {
+            Assert.Equal("AFNS", new CContractUEB().Contract(ContractLevel.Four, "AFTERNOONS"));
+            var ebae = new CTranslateGradeIItoGradeIinEBAE(false);
+            Assert.Equal("A.CAT", new string(ebae.GradeIIToGradeI("A.CAT").ToArray()));
+            Assert.Equal("_A", new string(ebae.GradeIIToGradeI("_A").ToArray()));
+        }
     }
 }

@@ -132,6 +132,7 @@ namespace Winktn.Tests
         [InlineData(A.DeleteLineToNoteInBook, 18, "1.3=L04", "1.17=L18", "1.18=P2A", "1.19=" + Note, "2.1=")]
         [InlineData(A.DeleteLineToNoteInBookStopToBottomSpaceline, 18, "1.3=L04", "1.17=L18", "1.18=P2A", "1.19=" + Note, "2.1=")]
         [InlineData(A.InsertLineToNoteInPage, 5, "1.3=", "1.6=L05", "1.18=", "1.19=" + Note, "1.21=N2", "2.1=P2A")]
+        [InlineData(A.InsertLineToNoteInPage, 3, "1.3=", "1.4=L03", "1.18=", "1.19=" + Note, "1.21=N2", "2.1=P2A")]
         [InlineData(A.DeleteLineToNoteInPage, 18, "1.3=L04", "1.17=L18", "1.18=", "1.19=" + Note, "2.1=P2A")]
         [InlineData(A.InsertLineInPageWithoutLastLine, 18, "1.3=", "1.19=L18", "1.20=" + Note, "1.21=N1", "2.1=P2A")]
         [InlineData(A.InsertLinesFromCursorToNextPage, 18, "1.2=L02", "1.3=", "1.19=" + Note, "2.1=L03", "2.16=L18", "2.17=P2A")]

@@ -279,5 +279,50 @@ namespace Winktn.Tests
             Assert.False(pb.Enable);
             Assert.False(pb.ReTry());
         }
+
+        // Page commands at the page's edge print inside the page: a bracket end mark from column 20, a guide line in column 1 or 32.
+        [Theory]
+        [InlineData(";<(20>", "\u001b\u001bF00                 7\"\\,&3\"\\' (VE<7\r\n")]
+        [InlineData(";<G1-10C1>", "\u001b\u001bF07 L\r\n")]
+        [InlineData(";<G1-10C32>", "\u001b\u001bF07 L\r\n")]
+        public void PageCommandAtThePageEdge(string cmd, string expected)
+        {
+            Assert.Contains(expected, Print(brlprinter.esa721, Book(32, 22, new[] { cmd, "FIRST" }), Style_Print.Style_OneSide));
+        }
+
+        // A 30-cell page condensed on esa300x2a fills the 35 lines that its page code (ESC ESC P F) announces.
+        [Theory]
+        [InlineData(";<1>")]
+        [InlineData(";<,>")]
+        public void CondensedNarrowPageHas35Lines(string cmd)
+        {
+            var p2 = Enumerable.Range(0, 22).Select(k => "P" + k).ToArray();
+            var got = Print(brlprinter.esa300x2a, Book(30, 22, new[] { cmd, "FIRST" }, p2), Style_Print.Style_OneSide).Split('\f')[0];
+            Assert.StartsWith("\u001b\u001bPF", got);
+            Assert.Equal(35, got.Count(c => c == '\r'));
+        }
+
+        // The printer goes away after its port is opened: printing ends without an exception, the port no longer enabled.
+        [Fact]
+        public void PrinterLostBeforePrinting()
+        {
+            int port = Interlocked.Increment(ref lastPort);
+            var psi = new ProcessStartInfo("python3") { RedirectStandardOutput = true };
+            foreach (var a in new[] { Stub(), Directory.GetCurrentDirectory(), port.ToString(), Path.Combine(dir, "lost.bin"), "300" }) psi.ArgumentList.Add(a);
+            CPrintBrlBook pb;
+            using (var stub = Process.Start(psi))
+            {
+                Assert.Equal("ready", stub.StandardOutput.ReadLine());
+                pb = new CPrintBrlBook(brlprinter.esa721, port, 9600);
+                stub.Kill();
+                stub.WaitForExit();
+            }
+            File.Delete("COM" + port);
+            Assert.True(pb.Enable);
+            Assert.True(pb.SetCopy(Book(32, 22, new[] { "", ",HELLO" }), 1, 1, 1));
+            Assert.Null(Record.Exception(() => pb.Print()));
+            Assert.False(pb.Enable);
+            pb.Exit();
+        }
     }
 }

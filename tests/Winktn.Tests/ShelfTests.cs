@@ -265,5 +265,34 @@ namespace Winktn.Tests
             Assert.True(shelf.RunEdel(cbk, 1, Path.Combine(root, "stubs", "edel-editor"), dir));
             Assert.Equal(new[] { "EDELB5,30,53", "1ADADAJAJ", "2AJAJBABA", "1ADADBAADBABAADBAADAD" }, cbk.GetEdelForEdlFile(1));
         }
+
+        // .bes files that still load: a header counting one page more than the file holds, a line feed (no BES code) after a line end.
+        [Theory]
+        [InlineData(2, new byte[] { 0xA1, 0xA3, 0x0D, 0xFE, 0xA1, 0x0D, 0x0C })]
+        [InlineData(1, new byte[] { 0xA1, 0xA3, 0x0D, 0x0A, 0xFE, 0xA1, 0x0D, 0x0C })]
+        public async Task LoadBrailleFile_BesOddFileStillLoads(int pages, byte[] body)
+        {
+            var f = Path.Combine(dir, "odd.bes");
+            File.WriteAllBytes(f, BesFile("%BET400%", 0x401, pages, BesPage(body)));
+            var load = Task.Run(() => shelf.LoadBrailleFile(f));
+            Assert.True(await Task.WhenAny(load, Task.Delay(TimeSpan.FromSeconds(3))) == load, "LoadBrailleFile does not return");
+            var cbk = await load;
+            Assert.Equal(("AB", "A"), (cbk.GetBrlLine(1, 0).TrimEnd(), cbk.GetBrlLine(1, 1).TrimEnd()));
+        }
+
+        [Fact]
+        public void SavedNabKeepsAnEmptyFigureSheetAndTheDotsOfA30CellBook()
+        {
+            var cbk = new CBook(30, 22, 1);
+            cbk.SetLineString(1, 1, "ONE");
+            cbk.NthPage(1).SetInterLine(1, " B^G");
+            cbk.NthPage(1).SetInterLine(2, "GG");
+            cbk.AddEdel(1, new CEdel());
+            var f = Path.Combine(dir, "narrow.nab");
+            Assert.True(shelf.SaveBrailleFile(cbk, f));
+            var back = shelf.LoadBrailleFile(f);
+            Assert.Equal((" B^G", "GG"), (back.NthPage(1).GetExtendedDotsLine(1)?.TrimEnd(), back.NthPage(1).GetExtendedDotsLine(2)?.TrimEnd()));
+            Assert.Equal(new[] { "EDELB5,0,0" }, back.GetEdelForEdlFile(1));
+        }
     }
 }

@@ -41,5 +41,30 @@ namespace Winktn.Tests
         {
             Assert.Equal("You can do it.", Translate("自動", "FB\"[", ",Y C D X4"));
         }
+
+        // Exclamation mark before a space, EBAE opening quote after a space, a left arrow of two cells,
+        // UEB "in" after a hyphen; in chemistry plus, minus, a left-right arrow block, a blank, a double bond and a Greek unit letter.
+        [Theory]
+        [InlineData("日本語とUEB", "Q0\"\\6 Q0\"\\", "てんじ！　てんじ")]
+        [InlineData("英語EBAE二級", ",! CAT 8HI0", "The cat “hi”")]
+        [InlineData("数学", "#A [33 #B", "１ ← ２")]
+        [InlineData("英語UEB二級", "/&-9", "stand-in")]
+        [InlineData("化学", ",H#B 5 ,O", "Ｈ２ ＋ Ｏ")]
+        [InlineData("化学", ",H#B 9 ,O", "Ｈ２ － Ｏ")]
+        [InlineData("日本語と化学", "#B,H#B 5 ,O#B [3O #B,H#B,O", "２Ｈ２　＋　Ｏ２ ←→　２Ｈ２Ｏ")]
+        [InlineData("化学", ",H#B _XXXL", "Ｈ２ □□")]
+        [InlineData("化学", "CH#B^CH#B", "ＣＨ２＝ＣＨ２")]
+        [InlineData("化学", "\"7.MG71", "〈\u00b5g〉")]
+        public void TranslatesSignsWhole(string setting, string line, string expected)
+        {
+            Assert.Equal(expected, Translate(setting, line));
+        }
+        [Fact]
+        public void TranslateAutoMatchesListTranslateOnAFreshTranslator()
+        {
+            var lines = new List<string> { ",Y C D X4" };
+            var auto = new CTranslateBrailleToKana().TranslateAuto(new CTranslateToKanaParameters("自動"), lines);
+            Assert.Equal(Translate("自動", lines.ToArray()), new string(auto.ToArray()));
+        }
     }
 }
