@@ -49,7 +49,7 @@ namespace CBrlPrinter
                     EdelCurve edcurve = clCBL.GetEdelCurveFromBrlLine(brllines.ToList(), idx, 31);
                     if (edcurve.Flag != -1)
                     {
-                        foreach (var et in edcurve.XPointList.Zip(edcurve.YPointList, (x, y) => new f<int, int>(edcurve.XMin + x, edcurve.YMin + y)).Select(e => new PrintEdelPoint() { Dot = edcurve.Dot, X = PH_maxX - e.a, Y = PH_maxY - e.b }))
+                        foreach (var et in edcurve.XPointList.Zip(edcurve.YPointList, (x, y) => new Pair<int, int>(edcurve.XMin + x, edcurve.YMin + y)).Select(e => new PrintEdelPoint() { Dot = edcurve.Dot, X = PH_maxX - e.a, Y = PH_maxY - e.b }))
                         {
                             if (!LstPrintPoints.Contains(et) && et.Y >= 0 && et.Y <= PH_maxY && et.X >= 0 && et.X <= PH_maxX)
                                 LstPrintPoints.Add(et);
@@ -77,7 +77,7 @@ namespace CBrlPrinter
                         EdelCurve edcurve = clCBL.GetEdelCurveFromBrlLine(brllines.ToList(), idx, 31);
                         if (edcurve.Flag != -1)
                         {
-                            foreach (var et in edcurve.XPointList.Zip(edcurve.YPointList, (x, y) => new f<int, int>(edcurve.XMin + x, edcurve.YMin + y)).Select(e => new PrintEdelPoint() { Dot = edcurve.Dot, X = e.a, Y = e.b }))
+                            foreach (var et in edcurve.XPointList.Zip(edcurve.YPointList, (x, y) => new Pair<int, int>(edcurve.XMin + x, edcurve.YMin + y)).Select(e => new PrintEdelPoint() { Dot = edcurve.Dot, X = e.a, Y = e.b }))
                             {
                                 if (!LstPrintPoints.Contains(et) && et.Y >= 0 && et.Y <= PH_maxY && et.X >= 0 && et.X <= PH_maxX)
                                     LstPrintPoints.Add(et);
@@ -109,7 +109,7 @@ namespace CBrlPrinter
                 EdelCurve edcurve = ChangeBL.GetEdelCurveOfVerticalBrlLineFromBrlLine(VerticalBrl.Line.ToList(), VerticalBrl.i, 40);
                 if (edcurve.Flag != -1)
                 {
-                    foreach (var et in edcurve.XPointList.Zip(edcurve.YPointList, (x, y) => new f<int, int>(edcurve.XMin + x, edcurve.YMin + y)).Select(e => new PrintEdelPoint() { Dot = edcurve.Dot, X = e.a, Y = e.b }))
+                    foreach (var et in edcurve.XPointList.Zip(edcurve.YPointList, (x, y) => new Pair<int, int>(edcurve.XMin + x, edcurve.YMin + y)).Select(e => new PrintEdelPoint() { Dot = edcurve.Dot, X = e.a, Y = e.b }))
                     {
                         if (!LstPrintPoints.Contains(et) && et.Y >= 0 && et.Y <= PH_maxY && et.X >= 0 && et.X <= PH_maxX)
                             LstPrintPoints.Add(et);
