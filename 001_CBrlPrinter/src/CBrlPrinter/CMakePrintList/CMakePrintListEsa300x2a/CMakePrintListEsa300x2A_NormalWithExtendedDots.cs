@@ -141,19 +141,19 @@ namespace CBrlPrinter
         {
           Line = new string(chnbrl.GetFrom14_14_14(s3.ToList(), s2.ToList(), s1.ToList()).ToArray()),
           ULine = new string(chnbrl.GetFrom14_14_14(u3.ToList(), u2.ToList(), u1.ToList()).ToArray()),
-          Width = (int)21
+          Width = 21
         });
         lst.Add(new PrintLine()
         {
           Line = str,
           ULine = str,
-          Width = (int)21
+          Width = 21
         });
         lst.Add(new PrintLine()
         {
           Line = str,
           ULine = str,
-          Width = (int)21
+          Width = 21
         });
       }
       int cnt = lst.Count();
@@ -198,19 +198,19 @@ namespace CBrlPrinter
         {
           Line = new string(chnbrl.GetFrom14_14_14(s3.ToList(), s2.ToList(), s1.ToList()).ToArray()),
           ULine = new string(chnbrl.GetFrom14_14_14(u3.ToList(), u2.ToList(), u1.ToList()).ToArray()),
-          Width = (int)21
+          Width = 21
         });
         lst.Add(new PrintLine()
         {
           Line = str,
           ULine = str,
-          Width = (int)21
+          Width = 21
         });
         lst.Add(new PrintLine()
         {
           Line = str,
           ULine = str,
-          Width = (int)21
+          Width = 21
         });
 	i += 3;
         ++mn;
@@ -238,7 +238,7 @@ namespace CBrlPrinter
             {
               Line = new string(s3.Take(6).ToArray()) + new string('E', (s3.Length - 6) / 2) + new string('I', (s3.Length - 6) / 2),
               ULine = new string(u3.Take(6).ToArray()) + new string('E', (u3.Length - 6) / 2) + new string('I', (u3.Length - 6) / 2),
-              Width = (int)21
+              Width = 21
             });
           }
           else
@@ -247,7 +247,7 @@ namespace CBrlPrinter
             {
               Line = s3,
               ULine = u3,
-              Width = (int)21
+              Width = 21
             });
           }
         }
@@ -257,7 +257,7 @@ namespace CBrlPrinter
           {
             Line = s3,
             ULine = u3,
-            Width = (int)21
+            Width = 21
           });
         }
 
@@ -265,7 +265,7 @@ namespace CBrlPrinter
         {
           Line = s2,
           ULine = u2,
-          Width = (int)21
+          Width = 21
         });
       }
       int cnt = lst.Count();
@@ -302,7 +302,7 @@ namespace CBrlPrinter
           {
             Line = new string((plst.Skip(mn * 2 + 1).FirstOrDefault()).Line.Take(StartCl).ToArray()) + puratsuma,
             ULine = new string((plst.Skip(mn * 2 + 1).FirstOrDefault()).ULine.Take(StartCl).ToArray()) + puratsuma,
-            Width = (int)21
+            Width = 21
           });
           firstln = NextInsertLine(plst, StartCl, mn + 1);
         }
@@ -438,7 +438,7 @@ namespace CBrlPrinter
         {
           Line = new string(chnbrl.GetFrom14_14_14(s3.ToList(), s2.ToList(), s1.ToList()).ToArray()),
           ULine = new string(chnbrl.GetFrom14_14_14(u3.ToList(), u2.ToList(), u1.ToList()).ToArray()),
-          Width = (int)21
+          Width = 21
         });
         i += 3;
 
@@ -461,7 +461,7 @@ namespace CBrlPrinter
         {
           Line = new string(chnbrl.GetFrom14_14_14(s3.ToList(), s2.ToList(), str.ToList()).ToArray()),
           ULine = new string(chnbrl.GetFrom14_14_14(u3.ToList(), u2.ToList(), str.ToList()).ToArray()),
-          Width = (int)21
+          Width = 21
         });
       }
 
@@ -495,14 +495,14 @@ namespace CBrlPrinter
           {
             Line = str,
             ULine = str,
-            Width = (int)21
+            Width = 21
           });
         }
         lst.Add(new PrintLine()
         {
           Line = str,
           ULine = str,
-          Width = (int)21
+          Width = 21
         });
         if ((mn % 2) == 0)
         {
@@ -510,7 +510,7 @@ namespace CBrlPrinter
           {
             Line = str,
             ULine = str,
-            Width = (int)21
+            Width = 21
           });
         }
       }

@@ -193,7 +193,7 @@ namespace CBrlPrinter
             //******************************************************
 	        WkList.Clear();
             WkList.AddRange(s.Take(StartCell));
-            WkList.AddRange(Enumerable.Repeat('C', ((int)(MaxValue - 1))));
+            WkList.AddRange(Enumerable.Repeat('C', MaxValue - 1));
             WkList.Add( LineSujiOut.LastOrDefault(c => c != ' ') == '@' ? 'C' : 'A');
 
             while (WkList.Count() < row_cell)

@@ -64,7 +64,7 @@ namespace CBrlPrinter
             {
                 cpg1_lines.Add(new PrintLine() { Line = s, ULine = s, Width = 21 });
             }
-            int l_count = ((int)cpg1_lines.Count());
+            int l_count = cpg1_lines.Count();
             if (l_count > row_cnt) 
             {
                 cpg1_lines.RemoveRange(row_cnt, (l_count - row_cnt));           
