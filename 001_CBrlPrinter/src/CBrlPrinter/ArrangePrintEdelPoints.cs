@@ -82,19 +82,19 @@ namespace CBrlPrinter
         }
         private struct ToOrder
         {
-            internal int p;
-            internal int v;
+            internal int Dot;
+            internal int Width;
         }
         private List<int> LpOrder( int x , int y , int z )
         {
             var lo = new List<ToOrder>
             {
-                new ToOrder{ p = 1 , v = y },
-                new ToOrder{ p = 0, v = x },
-                new ToOrder{ p = 2 , v = z },
+                new ToOrder{ Dot = 1 , Width = y },
+                new ToOrder{ Dot = 0, Width = x },
+                new ToOrder{ Dot = 2 , Width = z },
             };
-            var lod = lo.OrderByDescending( t => t.v );
-            return( lod.Select( s => s.p ).ToList() );
+            var lod = lo.OrderByDescending( t => t.Width );
+            return( lod.Select( s => s.Dot ).ToList() );
         }
         private List<PrintEdelPoint> NoDifference( List<PrintEdelPoint> lp , int wp )
         {

@@ -142,7 +142,7 @@ namespace CBrlPrinter
       ret = (ln < Page.Line ? Type_Print.PlusBetweenLines : Type_Print.PlusEndLine);
 
       string strsp = m.Value;
-      int curveStop = 0;  // 출력할 선의 열의 시작위치
+      int curveStart = 0;  // 출력할 선의 열의 시작위치
       int curveEnd = Page.Cell - 1;  // 출력할 선의 열의 끝위치
 
       if (chr == '8')
@@ -154,8 +154,8 @@ namespace CBrlPrinter
           if (frmidx >= ln)
             break;
           var temp = Page.GetLineString(frmidx);
-          if ((curveStop = temp.IndexOf("6333")) < 0)
-            curveStop = 0;
+          if ((curveStart = temp.IndexOf("6333")) < 0)
+            curveStart = 0;
           if ((curveEnd = temp.IndexOf("3334")) < 0)
             curveEnd = Page.Cell - 1;
           else
@@ -166,7 +166,7 @@ namespace CBrlPrinter
 
       }
 
-      #region curveStop curveEnd 계산
+      #region curveStart curveEnd 계산
       if (strsp.Contains(','))
       {
 
@@ -185,31 +185,31 @@ namespace CBrlPrinter
           if (curveEnd > 0) curveEnd--;
         }
 
-        curveStop = 0;
+        curveStart = 0;
         foreach (char chr3 in strsp.TakeWhile(d => d >= '0' && d <= '9'))
         {
-          curveStop = curveStop * 10 + (chr3 - '0');
+          curveStart = curveStart * 10 + (chr3 - '0');
         }
-        if (curveStop > 0) curveStop--;
+        if (curveStart > 0) curveStart--;
       }
       #endregion
 
       int maxchr = Page.Cell;
-      if (curveStop >= maxchr - 1) return Type_Print.None;
+      if (curveStart >= maxchr - 1) return Type_Print.None;
       if (curveEnd == 0) curveEnd = maxchr-1;
       if (curveEnd >= maxchr) curveEnd = maxchr -1;
-      if (curveEnd < curveStop) return Type_Print.None;
+      if (curveEnd < curveStart) return Type_Print.None;
 
-      curveEnd = curveEnd - curveStop + 1;
+      curveEnd = curveEnd - curveStart + 1;
 
       switch (chr)
       {
-        case '3': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStop) + new string('3', curveEnd) + new string(' ', maxchr - curveStop - curveEnd + 1) }); break;
-        case '7': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStop) + new string('7', curveEnd) + new string(' ', maxchr - curveStop - curveEnd + 1) }); break;
-        case '6': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStop) + '6' + new string('3', curveEnd - 2) + '4' + new string(' ', maxchr - curveStop - curveEnd + 1) }); break;
-        case '8': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStop) + 'H' + new string('3', curveEnd - 2) + 'J' + new string(' ', maxchr - curveStop - curveEnd + 1) }); break;
-        case '1': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStop) + new string('1', curveEnd) + new string(' ', maxchr - curveStop - curveEnd + 1) }); break;
-        case 'N': curveEnd = maxchr - curveStop - 5; ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStop) + new string('3', curveEnd / 2) + " @N3 " + new string('3', curveEnd / 2 + curveEnd % 2) }); break;
+        case '3': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStart) + new string('3', curveEnd) + new string(' ', maxchr - curveStart - curveEnd + 1) }); break;
+        case '7': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStart) + new string('7', curveEnd) + new string(' ', maxchr - curveStart - curveEnd + 1) }); break;
+        case '6': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStart) + '6' + new string('3', curveEnd - 2) + '4' + new string(' ', maxchr - curveStart - curveEnd + 1) }); break;
+        case '8': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStart) + 'H' + new string('3', curveEnd - 2) + 'J' + new string(' ', maxchr - curveStart - curveEnd + 1) }); break;
+        case '1': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStart) + new string('1', curveEnd) + new string(' ', maxchr - curveStart - curveEnd + 1) }); break;
+        case 'N': curveEnd = maxchr - curveStart - 5; ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', curveStart) + new string('3', curveEnd / 2) + " @N3 " + new string('3', curveEnd / 2 + curveEnd % 2) }); break;
         case 'S': ExtendedLst.Add(new ExtendedBrlPrintCommand() { Typ = ret, StartPnt = ln, Count = 0, EndPnt = 0, LineStr = new string(' ', Page.Cell) }); break;
         default: ret = Type_Print.None; break;
       }

@@ -28,14 +28,14 @@ namespace CBrlPrinter
             if (cpg1 == null) return printLines;
 
             string space = new string(' ', cpg1.Cell);
-            int pages = (cpg1.Cell == 32) ? 35 : 37;
+            int row_cnt = (cpg1.Cell == 32) ? 35 : 37;
 
             //  行出力
             for (int i = 0; i < cpg1.MaxLine(); i++)
             {
                 printLines.Add(new PrintLine { Line = GetBrlLineFromPage(cpg1, i), Width = 21 });
             }
-            while (printLines.Count() <= pages) printLines.Add(new PrintLine { Line = space, Width = 21 });
+            while (printLines.Count() <= row_cnt) printLines.Add(new PrintLine { Line = space, Width = 21 });
 
             if (!cpg1.PageReverse) return printLines;
             return Reverse(printLines);
