@@ -409,36 +409,36 @@ namespace RalveTor
 
             foreach (var i in from p in ls.Select((c, i) => new { v = Binary_Char[c - ' '], i }) where p.v > 0 select p)
             {
-                var y = i.i * 15;
+                var x = i.i * 15;
 
                 if (i.v % 2 > 0)
                 {
-                    ptx.Add(y);
+                    ptx.Add(x);
                     pty.Add(0);
                 }
                 if (i.v % 4 / 2 > 0)
                 {
-                    ptx.Add(y + 6);
+                    ptx.Add(x + 6);
                     pty.Add(0);
                 }
                 if (i.v % 8 / 4 > 0)
                 {
-                    ptx.Add(y);
+                    ptx.Add(x);
                     pty.Add(7);
                 }
                 if (i.v % 16 / 8 > 0)
                 {
-                    ptx.Add(y + 6);
+                    ptx.Add(x + 6);
                     pty.Add(7);
                 }
                 if (i.v % 32 / 16 > 0)
                 {
-                    ptx.Add(y);
+                    ptx.Add(x);
                     pty.Add(14);
                 }
                 if (i.v / 32 > 0)
                 {
-                    ptx.Add(y + 6);
+                    ptx.Add(x + 6);
                     pty.Add(14);
                 }
             }
