@@ -5,7 +5,7 @@ using static Winktn.Tests.EditReachTests;
 
 namespace Winktn.Tests
 {
-    // Issue 4: one reformat of each publisher family and the exam tools, through CEditBook as a host drives it.
+    // One reformat of each publisher family and the exam tools, through CEditBook as a host drives it.
     public class ArrangeTests
     {
         // Page 1's lines from line 1, joined by '|' (outside braille ASCII).

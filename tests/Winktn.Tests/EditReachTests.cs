@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Winktn.Tests
 {
-    // Issue 9: parts of 003 that nothing reached, and slips, shown through CEditBook as a host drives it.
+    // Parts of 003 that nothing reached, and slips, shown through CEditBook as a host drives it.
     public class EditReachTests
     {
         // A 32x22 book with page numbers; pages[p][i] goes to page p+1, line i+1.
