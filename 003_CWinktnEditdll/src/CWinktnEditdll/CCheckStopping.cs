@@ -113,7 +113,7 @@ namespace CWinktnEditdll
 
         internal bool StopAction(string sg, CKindOfEditBook knd)
         {
-            if ((int)knd < 4)
+            if (knd < CKindOfEditBook.Exam)
             {
                 return this.StopsRgxFirstLineInPage.Match(sg).Success;
             }
@@ -133,8 +133,7 @@ namespace CWinktnEditdll
             {
                 return true;
             }
-            int num = (int)knd;
-            return num >= 9 && this.RgxQUALELIA_DaimonAndPart.Match(sg).Success;
+            return knd >= CKindOfEditBook.Eiken && this.RgxQUALELIA_DaimonAndPart.Match(sg).Success;
         }
 
         internal bool PeriodForNextLine(string s)

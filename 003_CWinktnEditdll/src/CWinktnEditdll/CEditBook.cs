@@ -1475,7 +1475,7 @@ namespace CWinktnEditdll
         private string GetBrlNumberString(int n, bool blen = true)
         {
             List<char> line = new List<char>();
-            foreach (char c in (blen ? string.Format("{0:00}", n) : string.Format("{0}", n)).Select<char, char>((Func<char, char>)(d => (d == '0') ? 'J' : (char)(d + 0x10))))
+            foreach (char c in (blen ? string.Format("{0:00}", n) : string.Format("{0}", n)).Select(d => (d == '0') ? 'J' : (char)(d + 0x10)))
             {
                 line.Add(c);
             }

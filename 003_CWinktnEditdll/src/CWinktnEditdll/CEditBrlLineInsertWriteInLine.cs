@@ -137,7 +137,7 @@ namespace CWinktnEditdll
 
             // 次の行に入れる
             foreach (char i in ils)
-                InsertWriteInLine(cpg, cpr, (char)i);
+                InsertWriteInLine(cpg, cpr, i);
 
             cpr.CurCl = cpr.LM;
 

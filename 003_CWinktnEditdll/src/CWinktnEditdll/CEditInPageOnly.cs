@@ -559,7 +559,7 @@ namespace CWinktnEditdll
         internal override bool IsMyName(CCalvifenEditAction act)
         {
             bool blRet = false;
-            if((int) act >= (int) CCalvifenEditAction.InsertLineInPage && (int) act <= (int) CCalvifenEditAction.InsertLineInBook)
+            if(act >= CCalvifenEditAction.InsertLineInPage && act <= CCalvifenEditAction.InsertLineInBook)
             {
                 blRet = true;
             }
@@ -611,7 +611,7 @@ namespace CWinktnEditdll
         internal override bool IsMyName(CCalvifenEditAction act)
         {
             bool b1 = false;
-            if((int) act >= (int) CCalvifenEditAction.InsertLineToNote && (int) act <= (int) CCalvifenEditAction.InsertLineToNote + 3)
+            if(act >= CCalvifenEditAction.InsertLineToNote && act <= CCalvifenEditAction.InsertLineToNote + 3)
             {
                 b1 = true;
             }
