@@ -306,18 +306,8 @@ namespace Winktn.Tests
         [Fact]
         public void PrinterLostBeforePrinting()
         {
-            int port = Interlocked.Increment(ref lastPort);
-            var psi = new ProcessStartInfo("python3") { RedirectStandardOutput = true };
-            foreach (var a in new[] { Stub(), Directory.GetCurrentDirectory(), port.ToString(), Path.Combine(dir, "lost.bin"), "300" }) psi.ArgumentList.Add(a);
-            CPrintBrlBook pb;
-            using (var stub = Process.Start(psi))
-            {
-                Assert.Equal("ready", stub.StandardOutput.ReadLine());
-                pb = new CPrintBrlBook(brlprinter.esa721, port, 9600);
-                stub.Kill();
-                stub.WaitForExit();
-            }
-            File.Delete("COM" + port);
+            CPrintBrlBook pb = null;
+            WithPrinters(1, p => pb = new CPrintBrlBook(brlprinter.esa721, p[0], 9600));
             Assert.True(pb.Enable);
             Assert.True(pb.SetCopy(Book(32, 22, new[] { "", ",HELLO" }), 1, 1, 1));
             Assert.Null(Record.Exception(() => pb.Print()));
