@@ -353,7 +353,6 @@ namespace UCalvifenTranslate
                         }
                         break;
                     case AsciiFlags.Ascii_Blank:
-                        counter++;
                         while (brlcode.Skip(++counter).FirstOrDefault() == 'X')
                         {
                             kana.AddRange(Ascii_Blank);
@@ -362,7 +361,7 @@ namespace UCalvifenTranslate
                     case AsciiFlags.Ascii_BlankTop:
                         var searchpos = 1;
                         //Xの数だけ
-                        while (MchAsc.Value.Skip(++searchpos).FirstOrDefault() == 'X')
+                        while (MchAsc.Value.Skip(searchpos++).FirstOrDefault() == 'X')
                         {
                             kana.AddRange(Ascii_Blank);
                         }
@@ -376,7 +375,7 @@ namespace UCalvifenTranslate
                                 new string(MchAsc.Value.Skip(searchpos - 1).Take(MchAsc.Value.Length - searchpos - kai + 2).ToArray()),
                                 kana, new CTranslateToKanaParameters("JapaneseUEB"))
                             );
-                        while ((--kai) > 2)
+                        while ((--kai) > 1)
                         {
                             kana.AddRange(Ascii_Blank);
                         }

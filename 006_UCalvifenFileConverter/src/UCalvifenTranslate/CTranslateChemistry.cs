@@ -654,7 +654,6 @@ namespace UCalvifenTranslate
 						break;
 					case ChemicalFlag.Blank:
 						// 空欄
-						i++;
 						while (cs.Skip(++i).FirstOrDefault() == 'X')
 						{
 							cc.AddRange(Blank);

@@ -1354,7 +1354,6 @@ namespace UCalvifenTranslate
                         break;
 
                     case JpnFlag.JpnFlag_Blank:  //空白 _XX…L
-                        i++;
                         while (keyTrans.Skip(++i).FirstOrDefault() == 'X')
                         {
                             stringList.AddRange(JpnBlank);

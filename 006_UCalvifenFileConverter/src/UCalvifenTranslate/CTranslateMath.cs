@@ -436,8 +436,7 @@ namespace UCalvifenTranslate
                         }
                         break;
                     case MathFlags.Blank:
-                        mn++;                           //最初の_はスキップ
-                        while(ms.Skip(++mn).FirstOrDefault() == 'X') 
+                        while(ms.Skip(++mn).FirstOrDefault() == 'X')     //最初の_はスキップ
                             braOut.AddRange(Blank);
                         break;
                     case MathFlags.BlankOne:              //_XL

@@ -316,7 +316,6 @@ namespace UCalvifenTranslate
                         cc.AddRange(Eng_Eng2356.Skip(Brl_Eng2356.IndexOf(es.Skip(++n).FirstOrDefault())).FirstOrDefault());
                         break;
                     case EngFlag.Eng_Blank:
-                        n++;
                         while (es.Skip(++n).FirstOrDefault() == 'X')
                         {
                             cc.AddRange(EngBlank);
