@@ -43,7 +43,8 @@ namespace Winktn.Tests
         }
 
         // Exclamation mark before a space, EBAE opening quote after a space, a left arrow of two cells,
-        // UEB "in" after a hyphen; in chemistry plus, minus, a left-right arrow block, a blank, a double bond and a Greek unit letter.
+        // UEB "in" after a hyphen; in chemistry plus, minus, a left-right arrow block, a blank, a double bond and a Greek unit letter;
+        // a blank _X…XL prints one box for each X cell in the math, kana, EBAE and ASCII translators too.
         [Theory]
         [InlineData("日本語とUEB", "Q0\"\\6 Q0\"\\", "てんじ！　てんじ")]
         [InlineData("英語EBAE二級", ",! CAT 8HI0", "The cat “hi”")]
@@ -53,21 +54,14 @@ namespace Winktn.Tests
         [InlineData("化学", ",H#B 9 ,O", "Ｈ２ － Ｏ")]
         [InlineData("日本語と化学", "#B,H#B 5 ,O#B [3O #B,H#B,O", "２Ｈ２　＋　Ｏ２ ←→　２Ｈ２Ｏ")]
         [InlineData("化学", ",H#B _XXXL", "Ｈ２ □□□")]
-        [InlineData("化学", "CH#B^CH#B", "ＣＨ２＝ＣＨ２")]
-        [InlineData("化学", "\"7.MG71", "〈\u00b5g〉")]
-        public void TranslatesSignsWhole(string setting, string line, string expected)
-        {
-            Assert.Equal(expected, Translate(setting, line));
-        }
-
-        // A blank _X…XL prints one box for each X cell, in every translator.
-        [Theory]
         [InlineData("数学", "#A _XXXL", "１ □□□")]
         [InlineData("日本語とUEB", "Q0\"\\ _XXL", "てんじ　□□")]
         [InlineData("英語EBAE二級", "CAT _XXL", "cat □□")]
         [InlineData("情報小文字", "AB _XXL", "ab □□")]
         [InlineData("情報小文字", "_XXXABCXXXL", "□□□あいう□□□")]
-        public void BlankPrintsABoxForEachXCell(string setting, string line, string expected)
+        [InlineData("化学", "CH#B^CH#B", "ＣＨ２＝ＣＨ２")]
+        [InlineData("化学", "\"7.MG71", "〈\u00b5g〉")]
+        public void TranslatesSignsWhole(string setting, string line, string expected)
         {
             Assert.Equal(expected, Translate(setting, line));
         }
